@@ -1,0 +1,11 @@
+using Prism.Events;
+using RenriNix.Desktop.ModelRepository.Model;
+
+namespace RenriNix.Desktop.ModelRepository.Events
+{
+    /// <summary>
+    /// Carries one sensor reading.
+    /// </summary>
+    public class NewSensorDataEvent : PubSubEvent<SensorData>
+    { }
+}

@@ -1,0 +1,12 @@
+using Prism.Events;
+using System;
+
+namespace RenriNix.Desktop.ModelRepository.Events
+{
+    /// <summary>
+    /// Signals the end of position measuring.
+    /// </summary>
+    public class PositionMeasureStopEvent:PubSubEvent<EventArgs>
+    {
+    }
+}
