@@ -1,4 +1,3 @@
-using Prism.Ioc;
 using RenriNix.Desktop.ModelRepository.Model;
 using RenriNix.Desktop.ModelRepository.Repository.Interface;
 
