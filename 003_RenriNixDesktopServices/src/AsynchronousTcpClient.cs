@@ -3,6 +3,7 @@ using RenriNix.Desktop.ModelRepository.Events;
 using RenriNix.Desktop.ModelRepository.Model;
 using RenriNix.Desktop.ModelRepository.Settings;
 using System;
+using System.Configuration;
 using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
@@ -167,14 +168,15 @@ namespace RenriNix.Desktop.Services
             {
             }
         }
-        // The port number for the remote device.
-        private const int port = 51717;
+        // The address and port of the remote device, from the app config ("ControlBoardAddress", "ControlBoardPort").
+        private static readonly IPAddress address = IPAddress.Parse(ConfigurationManager.AppSettings["ControlBoardAddress"] ?? "192.168.1.10");
+        private static readonly int port = int.Parse(ConfigurationManager.AppSettings["ControlBoardPort"] ?? "51717");
         public void StartClient()
         {
             try
             {
                 _connectionCheckTimer.Stop();
-                IPEndPoint remoteEP = new IPEndPoint(new IPAddress(new byte[] { 192,168,1,10 }), port);
+                IPEndPoint remoteEP = new IPEndPoint(address, port);
                 client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 client.BeginConnect(remoteEP, new AsyncCallback(ConnectCallback), client).AsyncWaitHandle.WaitOne();
                 _connectionCheckTimer.Start();

@@ -194,8 +194,8 @@ namespace RenriNix.Desktop.Services
             PdfDocumentWriter.DirectContent.AddTemplate(page, 1, 0, 0, 1, 0, 0);
 
             var cb = PdfDocumentWriter.DirectContent;
-            cb.SetRGBColorStroke(203, 30, 123);
-            cb.SetRGBColorFill(217, 217, 217);
+            cb.SetRgbColorStroke(203, 30, 123);
+            cb.SetRgbColorFill(217, 217, 217);
 
             cb.SetLineWidth((float)LineWidth);
 

@@ -215,7 +215,7 @@ namespace RenriNix.Desktop.Services
 
                     waterMarkContent = writer.DirectContentUnder;
                     waterMarkContent.BeginText();
-                    waterMarkContent.SetColorFill(BaseColor.LIGHT_GRAY);
+                    waterMarkContent.SetColorFill(BaseColor.LightGray);
                     waterMarkContent.SetFontAndSize(baseFont, fontSize);
                     waterMarkContent.ShowTextAligned(iTextSharpPdf.PdfContentByte.ALIGN_CENTER, watermarkText, xPosition, yPosition, angle);
                     waterMarkContent.EndText();

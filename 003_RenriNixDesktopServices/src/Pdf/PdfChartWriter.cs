@@ -126,8 +126,8 @@ namespace RenriNix.Desktop.Services.Pdf
             var memoryStream2 = new System.IO.MemoryStream(Resources.GOTHICB);
             // CP1254 with an embedded font is used so that Turkish characters in labels and table
             // cells render correctly.
-            var baseFont1 = BaseFont.CreateFont("GOTHIC.TTF", BaseFont.CP1254, true, true, memoryStream1.ToArray(), null);
-            var baseFont2 = BaseFont.CreateFont("GOTHICB.TTF", BaseFont.CP1254, true, true, memoryStream2.ToArray(), null);
+            var baseFont1 = BaseFont.CreateFont("GOTHIC.TTF", "Cp1254", true, true, memoryStream1.ToArray(), null);
+            var baseFont2 = BaseFont.CreateFont("GOTHICB.TTF", "Cp1254", true, true, memoryStream2.ToArray(), null);
 
 
             FontColor = new BaseColor(65, 138, 179);
@@ -172,25 +172,25 @@ namespace RenriNix.Desktop.Services.Pdf
         private void SetBorderColor()
         {
             //Light Gray
-            Canvas.SetRGBColorStroke(217, 217, 217);
+            Canvas.SetRgbColorStroke(217, 217, 217);
         }
 
         private void SetFontColor()
         {
             //Dark Gray
-            Canvas.SetRGBColorStroke(89, 89, 89);
+            Canvas.SetRgbColorStroke(89, 89, 89);
         }
 
         private void SetSeriesColor()
         {
             //#5B9BD5
-            Canvas.SetRGBColorStroke(91, 155, 213);
+            Canvas.SetRgbColorStroke(91, 155, 213);
         }
 
         private void SetPipeColor()
         {
             //#FF0000
-            Canvas.SetRGBColorStroke(255, 0, 0);
+            Canvas.SetRgbColorStroke(255, 0, 0);
         }
 
         #endregion

@@ -207,8 +207,8 @@ namespace RenriNix.Desktop.Services.Pdf
             PdfDocumentWriter.DirectContent.AddTemplate(importedPage, 1, 0, 0, 1, 0, 0);
 
             var cb = PdfDocumentWriter.DirectContent;
-            cb.SetRGBColorStroke(203, 30, 123);
-            cb.SetRGBColorFill(217, 217, 217);
+            cb.SetRgbColorStroke(203, 30, 123);
+            cb.SetRgbColorFill(217, 217, 217);
         }
 
         private struct PhotoData

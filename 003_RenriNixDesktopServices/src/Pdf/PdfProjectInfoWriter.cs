@@ -1,8 +1,6 @@
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using RenriNix.Desktop.ModelRepository.Model;
-using RenriNix.Desktop.ModelRepository.Resource.Enum;
-using RenriNix.Desktop.ModelRepository.Service;
 using RenriNix.Desktop.Services.Interface;
 using RenriNix.Desktop.Services.Pdf;
 using RenriNix.Desktop.Services.Properties;
