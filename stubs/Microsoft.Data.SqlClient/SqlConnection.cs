@@ -24,7 +24,7 @@ namespace Microsoft.Data.SqlClient
 
         public SqlConnection(string connectionString)
         {
-            _inner = new SqliteConnection("Data Source=" + ResolveFile(connectionString));
+            _inner = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = ResolveFile(connectionString), ForeignKeys = true }.ToString());
         }
 
         internal SqliteConnection Inner => _inner;
@@ -62,7 +62,9 @@ namespace Microsoft.Data.SqlClient
             _inner.Open();
             lock (PreparedFiles)
             {
-                if (PreparedFiles.Add(_inner.DataSource)) ApplySchemaIfEmpty();
+                if (PreparedFiles.Contains(_inner.DataSource)) return;
+                ApplySchemaIfEmpty();
+                PreparedFiles.Add(_inner.DataSource);
             }
         }
 
@@ -75,13 +77,19 @@ namespace Microsoft.Data.SqlClient
             }
             var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Database");
             if (!Directory.Exists(folder)) return;
-            foreach (var script in Directory.GetFiles(folder, "*.sql").OrderBy(s => s, StringComparer.Ordinal))
+            // One transaction: a script that fails leaves the database empty, to be tried again.
+            using (var transaction = _inner.BeginTransaction())
             {
-                using (var command = _inner.CreateCommand())
+                foreach (var script in Directory.GetFiles(folder, "*.sql").OrderBy(s => s, StringComparer.Ordinal))
                 {
-                    command.CommandText = TSql.Translate(File.ReadAllText(script));
-                    command.ExecuteNonQuery();
+                    using (var command = _inner.CreateCommand())
+                    {
+                        command.Transaction = transaction;
+                        command.CommandText = TSql.Translate(File.ReadAllText(script));
+                        command.ExecuteNonQuery();
+                    }
                 }
+                transaction.Commit();
             }
         }
 
@@ -301,12 +309,14 @@ namespace Microsoft.Data.SqlClient
             @"\b(?:BIG)?INT\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s+(?:NOT\s+NULL\s+)?PRIMARY\s+KEY",
             RegexOptions.IgnoreCase);
         private static readonly Regex MaxLength = new Regex(@"\(\s*MAX\s*\)", RegexOptions.IgnoreCase);
+        private static readonly Regex Unicode = new Regex(@"(?<![\w'])N'");
 
         internal static string Translate(string sql)
         {
             sql = Schema.Replace(sql, string.Empty);
             sql = Identity.Replace(sql, "INTEGER PRIMARY KEY AUTOINCREMENT");
             sql = MaxLength.Replace(sql, string.Empty);
+            sql = Unicode.Replace(sql, "'");
             var output = Output.Match(sql);
             if (output.Success)
             {
