@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using System.Linq;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Prism.Events;
 using Prism.Regions;
 using RenriNix.Desktop.ModelRepository.Events;

@@ -355,9 +355,9 @@ namespace RenriNix.Desktop.ViewModels
 
         private void OnCanalDetailCreated(CanalDetail canalDetail)
         {
-            // A basic licence keeps at most 5 saved observations per canal: the observation that
+            // A demo licence keeps at most 5 saved observations per canal: the observation that
             // makes the count 6 is deleted straight after creation.
-            if (License.Type == LicenseType.BASIC)
+            if (Utils.License.Type == LicenseType.Demo)
             {
                 if (_canalService.GetCanalDetailsByCanalId(canalDetail.CanalId).Count(s => s.Id > 0) > 5)
                 {
@@ -379,7 +379,7 @@ namespace RenriNix.Desktop.ViewModels
             {
                 int firstId = 0;
 
-                if (direction == CanalSelectDirection.Down)
+                if (direction == CanalSelectDirection.Next)
                 {
                     if (ActiveCanal != null)
                     {
@@ -419,9 +419,9 @@ namespace RenriNix.Desktop.ViewModels
 
         private void OnCanalCreated(Canal canal)
         {
-            // A basic licence keeps at most 3 saved canals per project: the fourth is deleted
+            // A demo licence keeps at most 3 saved canals per project: the fourth is deleted
             // right after it is created, yet it is still assigned to ActiveCanal below.
-            if (License.Type == LicenseType.BASIC)
+            if (Utils.License.Type == LicenseType.Demo)
             {
                 if (_canalService.GetAllByProjectId(canal.ProjectId).Count(s => s.Id > 0) > 3)
                 {

@@ -2,10 +2,8 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Interactivity.InteractionRequest;
 using RenriNix.Desktop.Infrastructure;
-using RenriNix.Desktop.Infrastructure.Controls;
 using RenriNix.Desktop.Infrastructure.Notifications;
 using RenriNix.Desktop.ModelRepository.Events;
-using RenriNix.Desktop.ModelRepository.HelperClasses;
 using RenriNix.Desktop.ModelRepository.Model;
 using RenriNix.Desktop.ModelRepository.Settings;
 using RenriNix.Desktop.ModelRepository.Validation;
@@ -24,7 +22,6 @@ using Prism.Mvvm;
 using Fluent;
 using System.Windows.Input;
 using RenriNix.Desktop.Services;
-using RenriNix.Desktop.Services.Interface.Rest;
 using System.Collections.Generic;
 using System.Data;
 using RenriNix.Desktop.ModelRepository;
@@ -174,7 +171,7 @@ namespace RenriNix.Desktop.ViewModels
         {
             get
             {
-                CanalDetailType type = CanalDetailType.NotSelected;
+                CanalDetailType type = CanalDetailType.Default;
                 if (Notification != null)
                 {
                     CreateObservationNotification myNotification = Notification as CreateObservationNotification;
@@ -190,7 +187,7 @@ namespace RenriNix.Desktop.ViewModels
             {
                 // Only structure images hide the capture preview. All other types keep it visible,
                 // even those with no image.
-                return ObservationType == CanalDetailType.StructureImage ? Visibility.Collapsed : Visibility.Visible;
+                return ObservationType == CanalDetailType.TextObservation ? Visibility.Collapsed : Visibility.Visible;
             }
         }
         public ImageSource CaptureImageSource
@@ -199,16 +196,16 @@ namespace RenriNix.Desktop.ViewModels
             {
                 // Live-video types take the current player frame each time the property is read,
                 // so the frame can change between reads.
-                if (ObservationType == CanalDetailType.BottomDepth
-                    || ObservationType == CanalDetailType.StreetImage
-                    || ObservationType == CanalDetailType.VideoFrame
-                    || ObservationType == CanalDetailType.CanalTop
-                    || ObservationType == CanalDetailType.CanalBottom)
+                if (ObservationType == CanalDetailType.ManHoleMeasure
+                    || ObservationType == CanalDetailType.StreetPicture
+                    || ObservationType == CanalDetailType.PictureObservation
+                    || ObservationType == CanalDetailType.EntryFlueObservation
+                    || ObservationType == CanalDetailType.ExitFlueObservation)
                 {
                     return _videoSourcePlayer.GetCurrentVideoFrame();
                 }
-                else if (ObservationType == CanalDetailType.CoverSag
-                    || ObservationType == CanalDetailType.CanalCracking)
+                else if (ObservationType == CanalDetailType.CanalDeflectionMeasure
+                    || ObservationType == CanalDetailType.CanalCrackMeasure)
                 {
                     if (Notification != null)
                     {
@@ -263,29 +260,29 @@ namespace RenriNix.Desktop.ViewModels
                 OnPropertyChanged(string.Empty);
                 switch (ObservationType)
                 {
-                    case CanalDetailType.BottomDepth:
+                    case CanalDetailType.ManHoleMeasure:
                         SelectedPreDefinedObservation = "Baca Derinliği";
                         break;
 
-                    case CanalDetailType.StreetImage:
+                    case CanalDetailType.StreetPicture:
                         SelectedPreDefinedObservation = "Sokak Resmi";
                         break;
 
-                    case CanalDetailType.VideoFrame:
+                    case CanalDetailType.PictureObservation:
                         //Bir şey yapmamıza gerek yok
                         break;
-                    case CanalDetailType.StructureImage:
+                    case CanalDetailType.TextObservation:
                         //Bir şey yapmamıza gerek yok
                         break;
-                    case CanalDetailType.NotSelected:
+                    case CanalDetailType.Default:
                         //Bir şey yapmamıza gerek yok
                         break;
 
-                    case CanalDetailType.CanalTop:
+                    case CanalDetailType.EntryFlueObservation:
                         SelectedPreDefinedObservation = "Kanal Başı";
                         break;
 
-                    case CanalDetailType.CanalBottom:
+                    case CanalDetailType.ExitFlueObservation:
                         SelectedPreDefinedObservation = "Kanal Sonu";
                         break;
                 }
@@ -351,7 +348,7 @@ namespace RenriNix.Desktop.ViewModels
 
                     _canalService.CreateCanalDetail(Observation);
 
-                    if (Observation.CanalDetailType == CanalDetailType.CanalBottom)
+                    if (Observation.CanalDetailType == CanalDetailType.ExitFlueObservation)
                     {
                         Canal currentCanal =  _projectService.GetActiveCanal();
                         if (currentCanal !=null)

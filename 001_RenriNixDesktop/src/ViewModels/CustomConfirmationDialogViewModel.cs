@@ -1,9 +1,7 @@
 using Prism.Commands;
 using Prism.Events;
 using Prism.Interactivity.InteractionRequest;
-using RenriNix.Desktop.Infrastructure.Controls;
 using RenriNix.Desktop.Infrastructure.Notifications;
-using RenriNix.Desktop.ModelRepository.HelperClasses;
 using RenriNix.Desktop.ModelRepository.Model;
 using RenriNix.Desktop.ModelRepository.Validation;
 using RenriNix.Desktop.Services.Interface;
@@ -13,7 +11,6 @@ using Prism.Mvvm;
 using System.Windows.Input;
 using System.ComponentModel.Composition;
 using RenriNix.Desktop.Services;
-using RenriNix.Desktop.Services.Interface.Rest;
 
 namespace RenriNix.Desktop.ViewModels
 {

@@ -10,12 +10,10 @@ using RenriNix.Desktop.Services.Interface;
 using System;
 using System.Linq;
 using System.ComponentModel.Composition;
-using RenriNix.Desktop.Infrastructure.Controls;
 using Prism.Mvvm;
 using System.Windows.Input;
 using System.Windows;
 using RenriNix.Desktop.Services;
-using RenriNix.Desktop.Services.Interface.Rest;
 
 namespace RenriNix.Desktop.ViewModels
 {

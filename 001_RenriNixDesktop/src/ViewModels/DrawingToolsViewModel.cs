@@ -59,9 +59,9 @@ namespace RenriNix.Desktop.ViewModels
         {
             get
             {
-                if (ObservationType == CanalDetailType.CanalCracking)
+                if (ObservationType == CanalDetailType.CanalCrackMeasure)
                     return "Kanal Çatlak";
-                else if (ObservationType == CanalDetailType.CoverSag)
+                else if (ObservationType == CanalDetailType.CanalDeflectionMeasure)
                     return "Kanal Sehim";
                 else
                     return string.Empty;

@@ -4,12 +4,8 @@ using RenriNix.Desktop.ModelRepository.Settings;
 using RenriNix.Desktop.Services.Interface;
 using System;
 using System.ComponentModel.Composition;
-using Panel = RenriNix.Desktop.ModelRepository.Model.Panel;
 using CustomModel = RenriNix.Desktop.ModelRepository.Model;
-using ControlPanelModel = RenriNix.Desktop.ModelRepository.Custom.ControlPanel;
-using RenriNix.Desktop.ModelRepository.Composite;
 using Prism.Commands;
-using RenriNix.Desktop.ModelRepository.Enum;
 using Prism.Mvvm;
 
 namespace RenriNix.Desktop.ViewModels

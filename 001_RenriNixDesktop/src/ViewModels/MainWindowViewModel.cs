@@ -78,7 +78,7 @@ namespace RenriNix.Desktop.ViewModels
                     // The project list is reloaded each time the backstage is set open, including
                     // when a close request was forced back to open. The list then reflects
                     // projects added or deleted since it was last shown.
-                    var viewModel = Microsoft.Practices.ServiceLocation.ServiceLocator.Current
+                    var viewModel = CommonServiceLocator.ServiceLocator.Current
                         .GetInstance<ProjectListViewModel>();
                     viewModel.LoadProjects();
                 }
@@ -376,7 +376,7 @@ namespace RenriNix.Desktop.ViewModels
             // notification is needed because the IsSlopeStarted setter does not raise one.
             this._eventAggregator.GetEvent<CanalDetailCreatedEvent>().Subscribe((e) =>
             {
-                if (e.CanalDetailType == CanalDetailType.CANAL_SONU)
+                if (e.CanalDetailType == CanalDetailType.ExitFlueObservation)
                 {
                     IsSlopeStarted = false;
                     OnPropertyChanged("IsSlopeStarted");
@@ -434,7 +434,7 @@ namespace RenriNix.Desktop.ViewModels
             var secondMonitor = Screen.AllScreens.Where(s => !s.Primary).FirstOrDefault();
             if (secondMonitor != null)
             {
-                var previewWindow = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<Preview>();
+                var previewWindow = CommonServiceLocator.ServiceLocator.Current.GetInstance<Preview>();
                 // Show runs before positioning. Manual startup location is set only if the window
                 // has not loaded yet, because WPF applies WindowStartupLocation only before the
                 // window is first shown.
@@ -525,7 +525,7 @@ namespace RenriNix.Desktop.ViewModels
             var c = _projectService.GetActiveCanal();
             if (c != null)
             {
-                if (!c.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.CANAL_BASI))
+                if (!c.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.EntryFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -537,7 +537,7 @@ namespace RenriNix.Desktop.ViewModels
                     return;
                 }
 
-                if (c.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.CANAL_SONU))
+                if (c.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.ExitFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -550,10 +550,10 @@ namespace RenriNix.Desktop.ViewModels
                 }
 
                 DrawingToolsWindow dtv = new DrawingToolsWindow();
-                var vm = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<DrawingToolsViewModel>();
+                var vm = CommonServiceLocator.ServiceLocator.Current.GetInstance<DrawingToolsViewModel>();
                 // The shared DrawingToolsViewModel is configured before the window is shown. The
                 // window is expected to bind to that same instance from the locator.
-                vm.ObservationType = CanalDetailType.SAPMA;
+                vm.ObservationType = CanalDetailType.CanalDeflectionMeasure;
                 // Cleared so that an image captured by an earlier observation is not reused.
                 vm.CaptureImageSource = null;
                 dtv.ShowDialog();
@@ -579,7 +579,7 @@ namespace RenriNix.Desktop.ViewModels
             var c = _projectService.GetActiveCanal();
             if (c != null)
             {
-                if (!c.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.CANAL_BASI))
+                if (!c.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.EntryFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -591,7 +591,7 @@ namespace RenriNix.Desktop.ViewModels
                     return;
                 }
 
-                if (c.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.CANAL_SONU))
+                if (c.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.ExitFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -604,8 +604,8 @@ namespace RenriNix.Desktop.ViewModels
                 }
 
                 DrawingToolsWindow dtv = new DrawingToolsWindow();
-                var vm = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<DrawingToolsViewModel>();
-                vm.ObservationType = CanalDetailType.CATLAK;
+                var vm = CommonServiceLocator.ServiceLocator.Current.GetInstance<DrawingToolsViewModel>();
+                vm.ObservationType = CanalDetailType.CanalCrackMeasure;
                 vm.CaptureImageSource = null;
                 dtv.Show();
             }
@@ -649,7 +649,7 @@ namespace RenriNix.Desktop.ViewModels
             var canal = _projectService.GetActiveCanal();
             if (canal != null)
             {
-                if (!canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.CANAL_BASI))
+                if (!canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.EntryFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -661,7 +661,7 @@ namespace RenriNix.Desktop.ViewModels
                     return;
                 }
 
-                if (canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.CANAL_SONU))
+                if (canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.ExitFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -676,7 +676,7 @@ namespace RenriNix.Desktop.ViewModels
                 CreateObservationRequest.Raise(new CreateObservationNotification()
                 {
                     Title = "Yorum",
-                    NotificationType = CanalDetailType.YORUM,
+                    NotificationType = CanalDetailType.TextObservation,
                     CanalId = ActiveCanal.Id
                 }, notification => { });
             }
@@ -701,7 +701,7 @@ namespace RenriNix.Desktop.ViewModels
             var canal = _projectService.GetActiveCanal();
             if (canal != null)
             {
-                if (!canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.CANAL_BASI))
+                if (!canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.EntryFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -713,7 +713,7 @@ namespace RenriNix.Desktop.ViewModels
                     return;
                 }
 
-                if (canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.CANAL_SONU))
+                if (canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.ExitFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -728,7 +728,7 @@ namespace RenriNix.Desktop.ViewModels
                 CreateObservationRequest.Raise(new CreateObservationNotification()
                 {
                     Title = "Resim Yorum",
-                    NotificationType = CanalDetailType.RESIM_YORUM,
+                    NotificationType = CanalDetailType.PictureObservation,
                     CanalId = ActiveCanal.Id
                 }, notification => { });
             }
@@ -838,7 +838,7 @@ namespace RenriNix.Desktop.ViewModels
             var canal = _projectService.GetActiveCanal();
             if (canal != null)
             {
-                if (!canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.CANAL_BASI))
+                if (!canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.EntryFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -849,7 +849,7 @@ namespace RenriNix.Desktop.ViewModels
                     return;
                 }
 
-                if (canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.CANAL_SONU))
+                if (canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.ExitFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -863,7 +863,7 @@ namespace RenriNix.Desktop.ViewModels
                 CreateObservationRequest.Raise(new CreateObservationNotification()
                 {
                     Title = "Kanal Sonu",
-                    NotificationType = CanalDetailType.CANAL_SONU,
+                    NotificationType = CanalDetailType.ExitFlueObservation,
                     CanalId = ActiveCanal.Id
                 }, notification =>
                 {
@@ -897,7 +897,7 @@ namespace RenriNix.Desktop.ViewModels
 
             if (canal != null)
             {
-                if (canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.CANAL_BASI))
+                if (canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.EntryFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -909,7 +909,7 @@ namespace RenriNix.Desktop.ViewModels
                     return;
                 }
 
-                if (canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.CANAL_SONU))
+                if (canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.ExitFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -925,7 +925,7 @@ namespace RenriNix.Desktop.ViewModels
                 CreateObservationRequest.Raise(new CreateObservationNotification()
                 {
                     Title = "Kanal Başı",
-                    NotificationType = CanalDetailType.CANAL_BASI,
+                    NotificationType = CanalDetailType.EntryFlueObservation,
                     CanalId = ActiveCanal.Id
                 }, notification =>
                 {
@@ -957,8 +957,8 @@ namespace RenriNix.Desktop.ViewModels
                 if (
                     canal.CanalDetail.Any(
                         s =>
-                            s.CanalDetailType == CanalDetailType.CANAL_BASI ||
-                            s.CanalDetailType == CanalDetailType.CANAL_SONU))
+                            s.CanalDetailType == CanalDetailType.EntryFlueObservation ||
+                            s.CanalDetailType == CanalDetailType.ExitFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -973,7 +973,7 @@ namespace RenriNix.Desktop.ViewModels
                 CreateObservationRequest.Raise(new CreateObservationNotification()
                 {
                     Title = "Sokak Resmi",
-                    NotificationType = CanalDetailType.SOKAK_RESMI,
+                    NotificationType = CanalDetailType.StreetPicture,
                     CanalId = ActiveCanal.Id
                 }, notification =>
                 {
@@ -1013,8 +1013,8 @@ namespace RenriNix.Desktop.ViewModels
                 if (
                     canal.CanalDetail.Any(
                         s =>
-                            s.CanalDetailType == CanalDetailType.CANAL_BASI ||
-                            s.CanalDetailType == CanalDetailType.CANAL_SONU))
+                            s.CanalDetailType == CanalDetailType.EntryFlueObservation ||
+                            s.CanalDetailType == CanalDetailType.ExitFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -1049,7 +1049,7 @@ namespace RenriNix.Desktop.ViewModels
                         CreateObservationRequest.Raise(new CreateObservationNotification()
                         {
                             Title = "Baca Derinliği",
-                            NotificationType = CanalDetailType.BACA_DERINLIGI,
+                            NotificationType = CanalDetailType.ManHoleMeasure,
                             CanalId = ActiveCanal.Id
                         }, notification =>
                         {

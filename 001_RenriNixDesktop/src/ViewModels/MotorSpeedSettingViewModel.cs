@@ -3,7 +3,6 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Interactivity.InteractionRequest;
 using Prism.Mvvm;
-using RenriNix.Desktop.Framework.Events;
 using RenriNix.Desktop.ModelRepository.Model;
 using RenriNix.Desktop.ModelRepository.Properties;
 using RenriNix.Desktop.ModelRepository.Settings;

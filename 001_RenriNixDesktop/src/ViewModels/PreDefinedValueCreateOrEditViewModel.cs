@@ -1,18 +1,14 @@
-using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
 using Prism.Regions;
 using RenriNix.Desktop.Infrastructure;
 using RenriNix.Desktop.Infrastructure.Notifications;
-using RenriNix.Desktop.Infrastructure.Views.Management;
 using RenriNix.Desktop.ModelRepository.Model;
 using RenriNix.Desktop.ModelRepository.ModelExtension;
 using RenriNix.Desktop.ModelRepository.Settings;
 using RenriNix.Desktop.Services;
 using RenriNix.Desktop.Services.Interface;
-using RenriNix.Desktop.ViewModels.RemoteInterface;
-using RenriNix.Desktop.ViewModels.SingleWiewModels;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -123,13 +119,13 @@ namespace RenriNix.Desktop.ViewModels
             PreDefinedValueType = valueType;
             switch (valueType)
             {
-                case PreDefinedValueType.ChannelType://KanalTipi
+                case PreDefinedValueType.DuctType://KanalTipi
                     Header = "Kanal Tipi";
                     break;
-                case PreDefinedValueType.Caliber://Caliber
+                case PreDefinedValueType.DuctDiameter://Caliber
                     Header = "Kanal Çapı";
                     break;
-                case PreDefinedValueType.ExaminationReason://Muayene Nedeni
+                case PreDefinedValueType.ImagingReason://Muayene Nedeni
                     Header = "Görüntüleme Sebebi";
                     break;
                 case PreDefinedValueType.Weather://Hava Durumu
@@ -138,7 +134,7 @@ namespace RenriNix.Desktop.ViewModels
                 case PreDefinedValueType.ControlType://Kontrol Çeşidi
                     Header = "Kontrol Çeşidi";
                     break;
-                case PreDefinedValueType.Comment:
+                case PreDefinedValueType.SystemObservation:
                     Header = "Tanımlı Yorumlar";
                     break;
                 default:

@@ -1,17 +1,13 @@
-using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Interactivity.InteractionRequest;
 using Prism.Mvvm;
 using Prism.Regions;
 using RenriNix.Desktop.Infrastructure.Notifications;
-using RenriNix.Desktop.Infrastructure.Views.Management;
 using RenriNix.Desktop.ModelRepository.Model;
 using RenriNix.Desktop.ModelRepository.Settings;
 using RenriNix.Desktop.Services;
 using RenriNix.Desktop.Services.Interface;
-using RenriNix.Desktop.ViewModels.RemoteInterface;
-using RenriNix.Desktop.ViewModels.SingleWiewModels;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

@@ -1,10 +1,8 @@
-using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
 using RenriNix.Desktop.Services;
 using RenriNix.Desktop.Services.Interface;
-using RenriNix.Desktop.ViewModels.RemoteInterface;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Prism.Events;
 using Prism.Interactivity.InteractionRequest;
 using Prism.Mvvm;
@@ -67,25 +67,25 @@ namespace RenriNix.Desktop.ViewModels
                     case 0:
                         break;
                     case 1:
-                        vm.Refresh(PreDefinedValueType.Canal);
+                        vm.Refresh(PreDefinedValueType.DuctDiameter);
                         break;
                     case 2:
-                        vm.Refresh(PreDefinedValueType.CanalType);
+                        vm.Refresh(PreDefinedValueType.DuctType);
                         break;
                     case 3:
-                        vm.Refresh(PreDefinedValueType.Goruntu);
+                        vm.Refresh(PreDefinedValueType.ImagingReason);
                         break;
                     case 4:
-                        vm.Refresh(PreDefinedValueType.Kamera);
+                        vm.Refresh(PreDefinedValueType.ControlType);
                         break;
                     case 5:
-                        vm.Refresh(PreDefinedValueType.HavaDurumu);
+                        vm.Refresh(PreDefinedValueType.Weather);
                         break;
                     case 6:
-                        vm.Refresh(PreDefinedValueType.TanimliYorum);
+                        vm.Refresh(PreDefinedValueType.SystemObservation);
                         break;
                     case 7:
-                        vm.Refresh(PreDefinedValueType.CanalType);
+                        vm.Refresh(PreDefinedValueType.DuctType);
                         break;
                 }
             }

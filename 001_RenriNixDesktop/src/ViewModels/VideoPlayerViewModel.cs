@@ -10,7 +10,7 @@ using RenriNix.Desktop.ModelRepository.Model;
 using RenriNix.Desktop.Services.Interface;
 using RenriNix.Desktop.VideoSource.Controller;
 using System.Collections.Generic;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace RenriNix.Desktop.ViewModels
 {
@@ -124,7 +124,7 @@ namespace RenriNix.Desktop.ViewModels
             ProjectTotalLength = canalList.Select(s => s.Meter).DefaultIfEmpty(0).Sum();
             // The canal with the highest Id that has a Start detail counts as last. If none has
             // one, LastCanalLength keeps its previous value.
-            var lastCanal = canalList.Where(s => s.CanalDetail.Any(t => t.CanalDetailType == CanalDetailType.Start))
+            var lastCanal = canalList.Where(s => s.CanalDetail.Any(t => t.CanalDetailType == CanalDetailType.EntryFlueObservation))
                 .OrderByDescending(s => s.Id).FirstOrDefault();
 
             if (lastCanal != null)

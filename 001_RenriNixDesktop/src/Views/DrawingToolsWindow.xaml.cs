@@ -1,0 +1,15 @@
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace RenriNix.Desktop.Views
+{
+    [Export]
+    public partial class DrawingToolsWindow : Window
+    {
+        public DrawingToolsWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
