@@ -8,6 +8,7 @@ namespace RenriNix.Desktop.Views
     /// Interaction logic for ProjectListView.xaml
     /// </summary>
     [Export]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class ProjectListView : UserControl
     {
         public ProjectListView()
