@@ -1,0 +1,21 @@
+using System.ComponentModel.Composition;
+using System.Windows.Controls;
+using RenriNix.Desktop.ViewModels;
+
+namespace RenriNix.Desktop.Views
+{
+    [Export]
+    public partial class CanalDetailVideoPlayer : UserControl
+    {
+        public CanalDetailVideoPlayer()
+        {
+            InitializeComponent();
+        }
+
+        [Import]
+        private CanalDetailVideoPlayerViewModel ViewModel
+        {
+            set { DataContext = value; }
+        }
+    }
+}

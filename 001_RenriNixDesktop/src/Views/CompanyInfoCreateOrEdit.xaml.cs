@@ -1,0 +1,21 @@
+using System.ComponentModel.Composition;
+using System.Windows.Controls;
+using RenriNix.Desktop.ViewModels;
+
+namespace RenriNix.Desktop.Views
+{
+    [Export]
+    public partial class CompanyInfoCreateOrEdit : UserControl
+    {
+        public CompanyInfoCreateOrEdit()
+        {
+            InitializeComponent();
+        }
+
+        [Import]
+        private CompanyInfoCreateOrEditViewModel ViewModel
+        {
+            set { DataContext = value; }
+        }
+    }
+}
