@@ -21,9 +21,9 @@ namespace RenriNix.Desktop
 {
     /// <summary>
     /// Builds the MEF container of the program's assemblies, with the container itself, an
-    /// EventAggregator and the RegionManager exported, and shows the shell. The video module is
-    /// added to the catalog once ProjectService exists: the change of exports is when ProjectService
-    /// subscribes to the recording and sensor events.
+    /// EventAggregator and the RegionManager exported, and shows the shell. The video module and
+    /// the camera are added to the catalog once ProjectService exists: the change of exports is
+    /// when ProjectService subscribes to the recording and sensor events.
     /// </summary>
     public class Bootstrapper
     {
@@ -43,7 +43,9 @@ namespace RenriNix.Desktop
             ServiceLocator.SetLocatorProvider(() => new MefServiceLocatorAdapter(container));
 
             container.GetExportedValue<IProjectService>();
-            catalog.Catalogs.Add(new AssemblyCatalog(typeof(VideoProcessorController).Assembly));
+            catalog.Catalogs.Add(new AggregateCatalog(
+                new AssemblyCatalog(typeof(VideoProcessorController).Assembly),
+                new AssemblyCatalog(typeof(Camera.CameraDevice).Assembly)));
 
             foreach (var view in container.GetExports<object, IViewRegionRegistration>().OrderBy(v => v.Metadata.Order))
             {
@@ -51,11 +53,14 @@ namespace RenriNix.Desktop
                 container.GetExportedValue<IRegionManager>().RegisterViewWithRegion(export.Metadata.RegionName, () => export.Value);
             }
 
+            var eventAggregator = container.GetExportedValue<IEventAggregator>();
             var shell = container.GetExportedValue<Shell>();
+            // Closing ends a recording, so its video file is finished.
+            shell.Closing += (s, e) => eventAggregator.GetEvent<VideoSourceCloseEvent>().Publish(EventArgs.Empty);
             Application.Current.MainWindow = shell;
             shell.Show();
             container.GetExportedValue<RootRegionController>();
-            container.GetExportedValue<IEventAggregator>().GetEvent<ApplicationStartedEvent>().Publish(EventArgs.Empty);
+            eventAggregator.GetEvent<ApplicationStartedEvent>().Publish(EventArgs.Empty);
         }
 
         private class MefServiceLocatorAdapter : ServiceLocatorImplBase
