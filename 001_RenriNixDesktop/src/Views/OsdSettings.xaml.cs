@@ -5,7 +5,11 @@ using RenriNix.Desktop.ViewModels;
 
 namespace RenriNix.Desktop.Views
 {
+    /// <summary>
+    /// A settings tab; NonShared like the other views placed in the settings tabs.
+    /// </summary>
     [Export]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class OsdSettings : UserControl
     {
         public OsdSettings()
@@ -13,10 +17,18 @@ namespace RenriNix.Desktop.Views
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The view model draws on VideoFrame, OsdItemContainer and DragDropCanvas, so the control
+        /// hands itself over once its elements exist and the view model is its DataContext.
+        /// </summary>
         [Import]
         private OsdSettingsViewModel ViewModel
         {
-            set { DataContext = value; }
+            set
+            {
+                DataContext = value;
+                value.OsdSettingsControl = this;
+            }
         }
     }
 }
