@@ -5,6 +5,7 @@ using RenriNix.Desktop.ViewModels;
 namespace RenriNix.Desktop.Views
 {
     [Export]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class CanalDetailVideoPlayer : UserControl
     {
         public CanalDetailVideoPlayer()

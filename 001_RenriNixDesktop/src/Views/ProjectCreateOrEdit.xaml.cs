@@ -5,17 +5,29 @@ using RenriNix.Desktop.ViewModels;
 namespace RenriNix.Desktop.Views
 {
     [Export]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class ProjectCreateOrEdit : UserControl
     {
         public ProjectCreateOrEdit()
         {
             InitializeComponent();
+            // The view model is shared: a closed popup's view stops answering its remove request,
+            // so the next instance alone shows the confirmation.
+            Unloaded += (s, e) => removeConfirmation.Request = null;
         }
 
         [Import]
         private ProjectCreateOrEditViewModel ViewModel
         {
             set { DataContext = value; }
+        }
+
+        /// <summary>
+        /// The district list follows the chosen city through the view model's command.
+        /// </summary>
+        private void City_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as ProjectCreateOrEditViewModel)?.CitySelectionChanged.Execute(null);
         }
     }
 }
