@@ -149,6 +149,8 @@ namespace RenriNix.Desktop.ViewModels
 
         private void Video_MediaOpened(object sender, RoutedEventArgs e)
         {
+            // Playback starts at the observation's time sent with the notification.
+            Video.Position = (Notification as VideoPlayerNotification).Position;
             if (Video.NaturalDuration.HasTimeSpan)
             {
                 // The slider maximum is set only when the media reports a known length, and the
