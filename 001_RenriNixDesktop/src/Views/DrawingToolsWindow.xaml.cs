@@ -17,9 +17,6 @@ namespace RenriNix.Desktop.Views
             var vm = CommonServiceLocator.ServiceLocator.Current.GetInstance<DrawingToolsViewModel>();
             DataContext = vm;
             vm.Canvas = canvas;
-            // The view model is shared by every drawing window: a closed one stops answering its
-            // observation request, so the next window alone shows the observation form.
-            Closed += (s, e) => createObservation.Request = null;
         }
     }
 }

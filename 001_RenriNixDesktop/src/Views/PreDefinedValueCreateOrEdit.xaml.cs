@@ -1,8 +1,5 @@
 using System.ComponentModel.Composition;
-using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
-using RenriNix.Desktop.Infrastructure.InteractionRequests.InteractionRequest;
 using RenriNix.Desktop.ViewModels;
 
 namespace RenriNix.Desktop.Views
@@ -17,10 +14,6 @@ namespace RenriNix.Desktop.Views
         public PreDefinedValueCreateOrEdit()
         {
             InitializeComponent();
-            // The confirmation popup listens only while this instance is shown, so one delete
-            // raises one dialog rather than one per tab.
-            Loaded += (s, e) => ConfirmationAction.SetBinding(PopupWindowAction.RequestProperty, "ConfirmationRequest");
-            Unloaded += (s, e) => BindingOperations.ClearBinding(ConfirmationAction, PopupWindowAction.RequestProperty);
         }
 
         [Import]

@@ -11,9 +11,6 @@ namespace RenriNix.Desktop.Views
         public ProjectCreateOrEdit()
         {
             InitializeComponent();
-            // The view model is shared: a closed popup's view stops answering its remove request,
-            // so the next instance alone shows the confirmation.
-            Unloaded += (s, e) => removeConfirmation.Request = null;
         }
 
         [Import]

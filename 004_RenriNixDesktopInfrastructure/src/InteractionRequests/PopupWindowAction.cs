@@ -20,6 +20,8 @@ namespace RenriNix.Desktop.Infrastructure.InteractionRequests.InteractionRequest
         public PopupWindowAction()
         {
             Visibility = Visibility.Collapsed;
+            Loaded += (s, e) => { if (Request != null) Request.Raised += OnRaised; };
+            Unloaded += (s, e) => { if (Request != null) Request.Raised -= OnRaised; };
         }
 
         public IInteractionRequest Request
@@ -35,6 +37,7 @@ namespace RenriNix.Desktop.Infrastructure.InteractionRequests.InteractionRequest
         private static void OnRequestChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var action = (PopupWindowAction)d;
+            if (!action.IsLoaded) return;
             if (e.OldValue is IInteractionRequest oldRequest) oldRequest.Raised -= action.OnRaised;
             if (e.NewValue is IInteractionRequest newRequest) newRequest.Raised += action.OnRaised;
         }
