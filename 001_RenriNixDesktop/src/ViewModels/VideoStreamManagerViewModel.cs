@@ -149,7 +149,7 @@ namespace RenriNix.Desktop.ViewModels
         /// </summary>
         private async void ConnectAsync()
         {
-            Connection = new HubConnection(ServerURI);
+            Connection = new HubConnection(System.Configuration.ConfigurationManager.AppSettings["StreamServerUrl"] ?? ServerURI);
             Connection.StateChanged += Connection_StateChanged;
             HubProxy = Connection.CreateHubProxy("VideoStreamHub");
 
