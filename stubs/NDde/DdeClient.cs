@@ -1,5 +1,6 @@
 // Stand-in for NDde's DdeClient: the PLC's DDE server ("FaconSvr") is a device that cannot be had
-// here, so this client holds the server's registers in memory. Only the members the program calls.
+// here, so the server's registers are held in memory, one table per service and topic, shared by
+// every client of that server (as the PLC's are). Only the members the program calls.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -13,12 +14,18 @@ namespace NDde.Client
 
     public class DdeClient
     {
-        private readonly Dictionary<string, string> _registers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private static readonly Dictionary<string, Dictionary<string, string>> Servers = new Dictionary<string, Dictionary<string, string>>();
+        private readonly Dictionary<string, string> _registers;
 
         public DdeClient(string service, string topic)
         {
             Service = service;
             Topic = topic;
+            lock (Servers)
+            {
+                if (!Servers.TryGetValue(service + "|" + topic, out _registers))
+                    Servers.Add(service + "|" + topic, _registers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase));
+            }
         }
 
         public string Service { get; }
