@@ -210,7 +210,7 @@ namespace RenriNix.Desktop.Services
             {
                 if (_client.IsConnected)
                 {
-                    var uIntArrayStr = Convert.ToInt32(_commonSettings.EncoderPulseInMeter * position).ToString();
+                    var uIntArrayStr = Convert.ToInt32(_commonSettings.PositionZero - _commonSettings.EncoderPulseInMeter * position).ToString();
                     _client.Poke("DR4096", uIntArrayStr, 1000);
                 }
             }

@@ -262,7 +262,9 @@ namespace RenriNix.Desktop.Services
         {
             using (TransactionScope scope = new TransactionScope())
             {
-                // Canals are deleted from the last index to the first before the project itself.
+                // Canals are deleted from the last index to the first before the project itself;
+                // they are read here, since a project from GetById holds none.
+                project.Canal = _canalRepository.GetAllByProjectId(project.Id);
                 for (int i = project.Canal.Count - 1; i >= 0; i--)
                 {
                     var canal = project.Canal.ToArray()[i];
@@ -303,9 +305,8 @@ namespace RenriNix.Desktop.Services
             }
             else
             {
-                // An empty ImgPath removes logo.jpg from the folder named by ProjectId under
-                // DefaultProjectFolder.
-                Utils.DeleteFile(Path.Combine(CommonSettings.DefaultProjectFolder, project.ProjectId.ToString(), "logo.jpg"));
+                // An empty ImgPath removes logo.jpg from the project folder.
+                Utils.DeleteFile(Path.Combine(project.Path, "logo.jpg"));
             }
             Project result = _projectRepository.Update(project);
             
