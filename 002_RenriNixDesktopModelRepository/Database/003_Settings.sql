@@ -20,6 +20,42 @@ INSERT INTO dbo.Setting (Name, Value) VALUES (N'OsdSettings.FillColor', N'#FFFFF
 INSERT INTO dbo.Setting (Name, Value) VALUES (N'OsdSettings.OsdItems', N'<?xml version="1.0" encoding="utf-16"?>
 <ArrayOfOsdItem xmlns:xsd="http://www.w3.org/2001/XMLSchema" xmlns:xsi="http://www.w3.org/2001/XMLSchema-instance">
   <OsdItem>
+    <Key>Date</Key>
+    <LeftPosition>960</LeftPosition>
+    <TopPosition>20</TopPosition>
+    <IsFixed>false</IsFixed>
+    <PreviewText>01.01.2020</PreviewText>
+    <DisplayName>Tarih</DisplayName>
+    <IsEnabled>true</IsEnabled>
+  </OsdItem>
+  <OsdItem>
+    <Key>Time</Key>
+    <LeftPosition>960</LeftPosition>
+    <TopPosition>50</TopPosition>
+    <IsFixed>false</IsFixed>
+    <PreviewText>12:00:00</PreviewText>
+    <DisplayName>Saat</DisplayName>
+    <IsEnabled>true</IsEnabled>
+  </OsdItem>
+  <OsdItem>
+    <Key>Position</Key>
+    <LeftPosition>960</LeftPosition>
+    <TopPosition>80</TopPosition>
+    <IsFixed>false</IsFixed>
+    <PreviewText>0.00 m</PreviewText>
+    <DisplayName>Mesafe</DisplayName>
+    <IsEnabled>true</IsEnabled>
+  </OsdItem>
+  <OsdItem>
+    <Key>Slope</Key>
+    <LeftPosition>960</LeftPosition>
+    <TopPosition>110</TopPosition>
+    <IsFixed>false</IsFixed>
+    <PreviewText>0.0°</PreviewText>
+    <DisplayName>Eğim</DisplayName>
+    <IsEnabled>true</IsEnabled>
+  </OsdItem>
+  <OsdItem>
     <Key>ProjectName</Key>
     <LeftPosition>20</LeftPosition>
     <TopPosition>20</TopPosition>
@@ -27,6 +63,33 @@ INSERT INTO dbo.Setting (Name, Value) VALUES (N'OsdSettings.OsdItems', N'<?xml v
     <PreviewText>PROJE ADI</PreviewText>
     <DisplayName>Proje Adı</DisplayName>
     <IsEnabled>true</IsEnabled>
+  </OsdItem>
+  <OsdItem>
+    <Key>City</Key>
+    <LeftPosition>20</LeftPosition>
+    <TopPosition>50</TopPosition>
+    <IsFixed>false</IsFixed>
+    <PreviewText>ŞEHİR</PreviewText>
+    <DisplayName>Şehir</DisplayName>
+    <IsEnabled>false</IsEnabled>
+  </OsdItem>
+  <OsdItem>
+    <Key>District</Key>
+    <LeftPosition>20</LeftPosition>
+    <TopPosition>80</TopPosition>
+    <IsFixed>false</IsFixed>
+    <PreviewText>İLÇE</PreviewText>
+    <DisplayName>İlçe</DisplayName>
+    <IsEnabled>false</IsEnabled>
+  </OsdItem>
+  <OsdItem>
+    <Key>Neighbourhood</Key>
+    <LeftPosition>20</LeftPosition>
+    <TopPosition>110</TopPosition>
+    <IsFixed>false</IsFixed>
+    <PreviewText>MAHALLE</PreviewText>
+    <DisplayName>Mahalle</DisplayName>
+    <IsEnabled>false</IsEnabled>
   </OsdItem>
   <OsdItem>
     <Key>Street</Key>
@@ -38,67 +101,49 @@ INSERT INTO dbo.Setting (Name, Value) VALUES (N'OsdSettings.OsdItems', N'<?xml v
     <IsEnabled>true</IsEnabled>
   </OsdItem>
   <OsdItem>
-    <Key>CanalName</Key>
+    <Key>EntryFlue</Key>
     <LeftPosition>20</LeftPosition>
     <TopPosition>80</TopPosition>
     <IsFixed>false</IsFixed>
-    <PreviewText>B1 - B2</PreviewText>
-    <DisplayName>Hat</DisplayName>
+    <PreviewText>B1</PreviewText>
+    <DisplayName>Giriş Baca</DisplayName>
     <IsEnabled>true</IsEnabled>
   </OsdItem>
   <OsdItem>
-    <Key>DateTime</Key>
-    <LeftPosition>960</LeftPosition>
-    <TopPosition>20</TopPosition>
-    <IsFixed>false</IsFixed>
-    <PreviewText>01.01.2020 12:00:00</PreviewText>
-    <DisplayName>Tarih / Saat</DisplayName>
-    <IsEnabled>true</IsEnabled>
-  </OsdItem>
-  <OsdItem>
-    <Key>Position</Key>
-    <LeftPosition>960</LeftPosition>
-    <TopPosition>50</TopPosition>
-    <IsFixed>false</IsFixed>
-    <PreviewText>0,00 m</PreviewText>
-    <DisplayName>Mesafe</DisplayName>
-    <IsEnabled>true</IsEnabled>
-  </OsdItem>
-  <OsdItem>
-    <Key>Slope</Key>
-    <LeftPosition>960</LeftPosition>
-    <TopPosition>80</TopPosition>
-    <IsFixed>false</IsFixed>
-    <PreviewText>0,00°</PreviewText>
-    <DisplayName>Eğim</DisplayName>
-    <IsEnabled>true</IsEnabled>
-  </OsdItem>
-  <OsdItem>
-    <Key>CanalVideoDuration</Key>
-    <LeftPosition>960</LeftPosition>
+    <Key>ExitFlue</Key>
+    <LeftPosition>20</LeftPosition>
     <TopPosition>110</TopPosition>
     <IsFixed>false</IsFixed>
-    <PreviewText>00:00:00</PreviewText>
-    <DisplayName>Süre</DisplayName>
+    <PreviewText>B2</PreviewText>
+    <DisplayName>Çıkış Baca</DisplayName>
     <IsEnabled>true</IsEnabled>
   </OsdItem>
   <OsdItem>
-    <Key>ObservationInfo</Key>
+    <Key>FlowDirection</Key>
     <LeftPosition>20</LeftPosition>
-    <TopPosition>620</TopPosition>
+    <TopPosition>140</TopPosition>
     <IsFixed>false</IsFixed>
-    <PreviewText>GÖZLEM</PreviewText>
-    <DisplayName>Gözlem</DisplayName>
-    <IsEnabled>true</IsEnabled>
+    <PreviewText>AY</PreviewText>
+    <DisplayName>Akış Yönü</DisplayName>
+    <IsEnabled>false</IsEnabled>
   </OsdItem>
   <OsdItem>
-    <Key>ObservationInfo2</Key>
+    <Key>DuctDiameter</Key>
     <LeftPosition>20</LeftPosition>
-    <TopPosition>650</TopPosition>
+    <TopPosition>170</TopPosition>
     <IsFixed>false</IsFixed>
-    <PreviewText>GÖZLEM 2</PreviewText>
-    <DisplayName>Gözlem 2</DisplayName>
-    <IsEnabled>true</IsEnabled>
+    <PreviewText>300</PreviewText>
+    <DisplayName>Kanal Çapı</DisplayName>
+    <IsEnabled>false</IsEnabled>
+  </OsdItem>
+  <OsdItem>
+    <Key>DuctType</Key>
+    <LeftPosition>20</LeftPosition>
+    <TopPosition>200</TopPosition>
+    <IsFixed>false</IsFixed>
+    <PreviewText>PVC</PreviewText>
+    <DisplayName>Kanal Tipi</DisplayName>
+    <IsEnabled>false</IsEnabled>
   </OsdItem>
 </ArrayOfOsdItem>');
 

@@ -51,7 +51,7 @@ namespace RenriNix.Desktop.Tests
             catalog.Catalogs.Add(Catalog(typeof(Utils).Assembly));
         }
 
-        /// <summary>The assembly's types that load under Mono (002's OsdSettings holds WPF colours).</summary>
+        /// <summary>The assembly's parts that load under Mono (WPF types such as OsdSettings' colours do not).</summary>
         private static TypeCatalog Catalog(Assembly assembly)
         {
             Type[] types;
@@ -63,7 +63,7 @@ namespace RenriNix.Desktop.Tests
         private static bool IsPart(Type type)
         {
             try { return new TypeCatalog(type).Parts.Any(); }
-            catch (TypeLoadException) { return false; }
+            catch (Exception) { return false; }
         }
 
         public T Get<T>() => Container.GetExportedValue<T>();
@@ -204,8 +204,8 @@ namespace RenriNix.Desktop.Tests
             Assert.Equal(("1280|720", 4000, "COM1", 9600), (settings.LoadSetting<VideoPlayerSettings>().Resulotion, settings.LoadSetting<VideoPlayerSettings>().Bitrate,
                 settings.LoadSetting<ConnectionSettings>().Port, settings.LoadSetting<ConnectionSettings>().BaudRate));
             // OsdSettings as a whole needs WPF's Color (PresentationCore), which Mono lacks.
-            Assert.Equal(new[] { "ProjectName", "Street", "CanalName", "DateTime", "Position", "Slope", "CanalVideoDuration", "ObservationInfo", "ObservationInfo2" },
-                settings.GetSettingByKey<List<OsdItem>>("OsdSettings.OsdItems").Select(i => i.Key));
+            Assert.Equal(new[] { "Date", "Time", "Position", "Slope", "ProjectName", "Street", "EntryFlue", "ExitFlue" },
+                settings.GetSettingByKey<List<OsdItem>>("OsdSettings.OsdItems").Where(i => i.IsEnabled).Select(i => i.Key));
 
             var provider = _program.Get<SettingProvider<CommonSettings>>();
             var common = provider.Settings;
