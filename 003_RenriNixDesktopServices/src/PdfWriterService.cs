@@ -115,6 +115,8 @@ namespace RenriNix.Desktop.Services
 
                 var infoPdfWriter = new PdfProjectInfoWriter();
                 var reader = infoPdfWriter.Write(canal);
+                // The filled project information page comes first.
+                writer.DirectContent.AddTemplate(writer.GetImportedPage(reader, 1), 0, 0);
 
                 // Fixed layout: a 400-point pipe height per page, 10-point font, 0.75 line width
                 // and a 115-point bottom margin.

@@ -257,5 +257,36 @@ namespace RenriNix.Desktop.Tests
                 Assert.Equal(8, sheet.Dimension.End.Row);
             }
         }
+
+        [Fact]
+        public void PdfPagesCarryTheProjectInformationAndThePipeObservations()
+        {
+            // PdfWriterService.Write as far as Mono goes: its photo pages need WPF's resources.
+            var project = NewProject("PDF Raporu");
+            _projects.SetActiveCanal(NewCanal(project.Id, "B7", "B8", 30));
+            var canal = _projects.GetActiveCanal();
+            canal.Project = _projects.ActiveProject;
+            var data = new[] { ("BAB", "Boru ağzı bozuk", 3.5), ("KOK", "Kök girişi", 12.25) }.Select((o, i) => new ObservationPipeLineData
+            { SectionNo = 1, Id = i + 1, Code = o.Item1, Desc = o.Item2, Position = o.Item3 }).ToList();
+
+            var path = Path.Combine(_program.Folder, "rapor.pdf");
+            using (var stream = new FileStream(path, FileMode.Create))
+            {
+                var document = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4);
+                var writer = iTextSharp.text.pdf.PdfWriter.GetInstance(document, stream);
+                document.Open();
+                var reader = new RenriNix.Desktop.Services.Pdf.PdfProjectInfoWriter().Write(canal);
+                writer.DirectContent.AddTemplate(writer.GetImportedPage(reader, 1), 0, 0);
+                new ObservationPipeLineWriter(document, reader, writer, canal, data, 400, 10, 0.75, 115).Write();
+                document.Close();
+            }
+
+            var pdftotext = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + path + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
+            var pages = pdftotext.StandardOutput.ReadToEnd().Split('\f');
+            Assert.Contains("PDF Raporu", pages[0]);
+            Assert.Contains("İstanbul", pages[0]);
+            foreach (var text in new[] { "PDF Raporu", "B7", "B8", "BAB", "Boru ağzı bozuk", "Kök girişi", 12.25.ToString("N") })
+                Assert.Contains(text, pages[1]);
+        }
     }
 }
