@@ -35,10 +35,11 @@ namespace RenriNix.Desktop
                 new AssemblyCatalog(typeof(ProjectService).Assembly),
                 new AssemblyCatalog(typeof(Utils).Assembly));
             var container = new CompositionContainer(catalog);
+            var regionManager = new RegionManager();
             var batch = new CompositionBatch();
             batch.AddExportedValue(container);
             batch.AddExportedValue<IEventAggregator>(new EventAggregator());
-            batch.AddExportedValue<IRegionManager>(new RegionManager());
+            batch.AddExportedValue<IRegionManager>(regionManager);
             container.Compose(batch);
             ServiceLocator.SetLocatorProvider(() => new MefServiceLocatorAdapter(container));
 
@@ -50,7 +51,7 @@ namespace RenriNix.Desktop
             foreach (var view in container.GetExports<object, IViewRegionRegistration>().OrderBy(v => v.Metadata.Order))
             {
                 var export = view;
-                container.GetExportedValue<IRegionManager>().RegisterViewWithRegion(export.Metadata.RegionName, () => export.Value);
+                regionManager.RegisterViewWithRegion(export.Metadata.RegionName, () => export.Value);
             }
 
             var eventAggregator = container.GetExportedValue<IEventAggregator>();
