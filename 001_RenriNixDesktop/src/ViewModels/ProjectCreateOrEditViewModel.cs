@@ -123,11 +123,9 @@ namespace RenriNix.Desktop.ViewModels
                     return noImageImg;
                 }
                 
-                var img = new System.Windows.Media.Imaging.BitmapImage(new Uri(Project.ImgPath));
-                // OnLoad reads the file fully and releases it, so the chosen image file is not
-                // kept locked while it is shown.
-                img.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
-                return img;
+                // BitmapFromUri loads with OnLoad, which reads the file fully and releases it, so
+                // the chosen image file is not kept locked while it is shown.
+                return Infrastructure.Utils.BitmapFromUri(new Uri(Project.ImgPath));
                
             }
 
