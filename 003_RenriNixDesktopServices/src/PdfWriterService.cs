@@ -170,6 +170,8 @@ namespace RenriNix.Desktop.Services
 
                 document.Open();
 
+                // The chart's information table reads the canal's project, as in Write.
+                canal.Project = project;
                 var chartWriter = new PdfChartWriter(document, writer, canal);
                 chartWriter.Write();
 

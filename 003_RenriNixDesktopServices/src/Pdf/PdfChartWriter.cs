@@ -495,8 +495,8 @@ namespace RenriNix.Desktop.Services.Pdf
 
             /*Infos*/
             var s_tmp = new PdfPTable(6);
-            // Six equal columns of 107 pt give a table about 642 pt wide.
-            s_tmp.SetWidthPercentage(new[] { 107f, 107f, 107f, 107f, 107f, 107f }, PdfDocument.PageSize);
+            // Six equal columns of 107 pt give a table 642 pt wide.
+            s_tmp.SetTotalWidth(new[] { 107f, 107f, 107f, 107f, 107f, 107f });
 
             //1st Row
             text = string.Format($"Proje : {Canal.Project.Name}");
