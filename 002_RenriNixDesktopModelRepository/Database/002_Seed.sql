@@ -2,7 +2,9 @@
 -- (so a city's Id is its plate code), each with one district (its central district; the
 -- metropolitan provinces have no district named Merkez), and the values the canal form offers
 -- for flow direction and duct protection, which no settings tab edits: AY (akış yönünde, what
--- the reports draw as downstream) or TY (ters yönde); Var or Yok. Code and value are the same.
+-- the reports draw as downstream) or TY (ters yönde); Var or Yok. It also holds a few plain values
+-- for the other five choice lists the form requires (diameter, duct type, imaging reason, control
+-- type, weather), which Settings can extend. Code and value are the same.
 
 INSERT INTO dbo.City (Name) VALUES (N'Adana');
 INSERT INTO dbo.City (Name) VALUES (N'Adıyaman');
@@ -104,4 +106,9 @@ INSERT INTO dbo.District (CityId, Name) VALUES
 
 INSERT INTO dbo.PreDefinedValue (ValueType, Code, Value) VALUES
     (N'FlowDirection', N'AY', N'AY'), (N'FlowDirection', N'TY', N'TY'),
-    (N'DuctProtection', N'Var', N'Var'), (N'DuctProtection', N'Yok', N'Yok');
+    (N'DuctProtection', N'Var', N'Var'), (N'DuctProtection', N'Yok', N'Yok'),
+    (N'DuctDiameter', N'200', N'200'), (N'DuctDiameter', N'300', N'300'), (N'DuctDiameter', N'400', N'400'),
+    (N'DuctType', N'Beton', N'Beton'), (N'DuctType', N'PVC', N'PVC'), (N'DuctType', N'Koruge', N'Koruge'),
+    (N'ImagingReason', N'Periyodik kontrol', N'Periyodik kontrol'), (N'ImagingReason', N'Şikayet', N'Şikayet'),
+    (N'ControlType', N'Robot', N'Robot'), (N'ControlType', N'Kamera', N'Kamera'),
+    (N'Weather', N'Güneşli', N'Güneşli'), (N'Weather', N'Bulutlu', N'Bulutlu'), (N'Weather', N'Yağmurlu', N'Yağmurlu');

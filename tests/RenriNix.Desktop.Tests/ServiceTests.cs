@@ -223,6 +223,9 @@ namespace RenriNix.Desktop.Tests
         {
             var values = _program.Get<IPreDefinedValueService>();
             Assert.Equal(new[] { "AY", "TY" }, values.GetAllByType("FlowDirection").Select(v => v.Code));
+            // Every choice list that the canal form requires is seeded, so a new database's first canal can be saved.
+            Assert.All(new[] { "DuctDiameter", "DuctType", "ImagingReason", "ControlType", "Weather", "DuctProtection" },
+                type => Assert.NotEmpty(values.GetAllByType(type)));
             var value = values.Add(new PreDefinedValue { ValueType = "SystemObservation", Code = "BAB", Value = "Boru ağzı bozuk" });
             Assert.Equal(value.Id, values.GetAllByType("SystemObservation").Single().Id);
         }
