@@ -9,7 +9,6 @@ namespace NDde.Client
 {
     public class DdeDisconnectedEventArgs : EventArgs
     {
-        public bool IsServerInitiated { get; internal set; }
     }
 
     public class DdeClient
@@ -19,18 +18,12 @@ namespace NDde.Client
 
         public DdeClient(string service, string topic)
         {
-            Service = service;
-            Topic = topic;
             lock (Servers)
             {
                 if (!Servers.TryGetValue(service + "|" + topic, out _registers))
                     Servers.Add(service + "|" + topic, _registers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase));
             }
         }
-
-        public string Service { get; }
-
-        public string Topic { get; }
 
         public bool IsConnected { get; private set; }
 
@@ -81,7 +74,7 @@ namespace NDde.Client
 
         private void EnsureConnected()
         {
-            if (!IsConnected) throw new InvalidOperationException("The client is not connected to " + Service + ".");
+            if (!IsConnected) throw new InvalidOperationException("The client is not connected.");
         }
     }
 }

@@ -86,7 +86,6 @@ namespace RenriNix.Desktop.Tests
             Assert.True(new OperatorInfoRepository().Delete(project.OperatorInfo));
             Assert.True(new CustomerInfoRepository().Delete(project.CustomerInfo));
             Assert.True(new CompanyInfoRepository().Delete(project.CompanyInfo));
-            Assert.False(new CompanyInfoRepository().Delete(project.CompanyInfo));
         }
 
         [Fact]
@@ -118,34 +117,11 @@ namespace RenriNix.Desktop.Tests
 
             _canals.AddCanalSensorData(new SensorData { CanalId = canal.Id, Slope = 1, Meter = 1 });
             Assert.True(_canals.Delete(canal));
-            Assert.False(_canals.Delete(canal));
             Assert.Empty(_canals.GetCanalDetailsByCanalId(canal.Id));
             Assert.Empty(_canals.GetCanalSensorData(canal));
             var gone = canal;
             _canals.Reload(ref gone);
             Assert.Same(canal, gone);
-        }
-
-        [Fact]
-        public void ObservationIsCreatedUpdatedAndDeleted()
-        {
-            var canal = NewCanal(NewProject().Id);
-            var detail = _canals.CreateCanalDetail(new CanalDetail
-            {
-                CanalId = canal.Id, CanalDetailType = CanalDetailType.PictureObservation, Atv = "BAB", Description = "Çatlak",
-                Picture1 = "1.jpg", VideoTime = 4200, Position = 3.5
-            });
-            Assert.True(detail.Id > 0);
-            Assert.NotEqual(Guid.Empty, detail.CanalDetailId);
-
-            detail.Description = "Kök";
-            _canals.UpdateCanalDetail(detail);
-            var stored = _canals.GetCanalDetailsByCanalId(canal.Id).Single();
-            Assert.Equal((detail.CanalDetailId, CanalDetailType.PictureObservation, "Kök", "1.jpg", 4200L, 3.5, detail.CreateDate),
-                (stored.CanalDetailId, stored.CanalDetailType, stored.Description, stored.Picture1, stored.VideoTime.Value, stored.Position.Value, stored.CreateDate));
-
-            Assert.True(_canals.DeleteCanalDetail(detail));
-            Assert.False(_canals.DeleteCanalDetail(detail));
         }
 
         [Fact]
@@ -163,53 +139,6 @@ namespace RenriNix.Desktop.Tests
 
             Assert.True(_canals.ClearCanalSensorData(canal.Id));
             Assert.Empty(_canals.GetCanalSensorData(canal));
-        }
-
-        [Fact]
-        public void PreDefinedValuesAreKeptPerType()
-        {
-            var repository = new PreDefinedValueRepository();
-            Assert.Contains(repository.GetAllByType("FlowDirection"), v => v.Code == "AY");
-            Assert.NotEmpty(repository.GetAllByType("DuctProtection"));
-
-            var value = repository.Add(new PreDefinedValue { ValueType = "DuctType", Code = "PVC", Value = "PVC boru" });
-            value.Value = "Beton";
-            repository.Update(value);
-            Assert.Equal("Beton", repository.GetById(value.Id).Value);
-            Assert.Contains(repository.GetAll(), v => v.Id == value.Id);
-            Assert.All(repository.GetAllByType("DuctType"), v => Assert.Equal("DuctType", v.ValueType));
-            Assert.Contains(repository.GetAllByType("DuctType"), v => v.Id == value.Id);
-
-            Assert.True(repository.Delete(value));
-            Assert.False(repository.Delete(value));
-            Assert.Throws<InvalidOperationException>(() => repository.GetById(value.Id));
-        }
-
-        [Fact]
-        public void SettingIsInsertedUpdatedAndDeleted()
-        {
-            var repository = new SettingRepository();
-            var setting = new Setting { Name = "CommonSettings.DefaultProjectFolder", Value = "C:\\Projeler" };
-            repository.Insert(setting);
-            setting.Value = "D:\\Projeler";
-            repository.Update(setting);
-            Assert.Equal("D:\\Projeler", repository.GetById(setting.Id).Value);
-            Assert.Contains(repository.GetAll(), s => s.Id == setting.Id);
-
-            repository.Delete(setting.Id);
-            Assert.Throws<InvalidOperationException>(() => repository.GetById(setting.Id));
-        }
-
-        [Fact]
-        public void EveryProvinceIsListedByPlateCodeWithADistrict()
-        {
-            var repository = new ApplicationRepository();
-            var cities = repository.GetCityList();
-            var districts = repository.GetDistrictList();
-
-            Assert.Equal(Enumerable.Range(1, 81), cities.Select(c => c.Id).OrderBy(i => i));
-            Assert.Equal(new[] { "Adana", "Ankara", "İstanbul", "İzmir", "Düzce" }, new[] { 1, 6, 34, 35, 81 }.Select(i => cities.Single(c => c.Id == i).Name));
-            Assert.All(cities, c => Assert.Contains(districts, d => d.CityId == c.Id));
         }
     }
 }

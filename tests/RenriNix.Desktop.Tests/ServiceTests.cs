@@ -24,9 +24,11 @@ namespace RenriNix.Desktop.Tests
 {
     /// <summary>
     /// The parts composed as the program's start composes them: a MEF catalog of the model/repository
-    /// and services assemblies, the container exporting itself and an EventAggregator; the
-    /// Infrastructure assembly is added as a module once the project service exists, which changes
-    /// the container's exports. Projects go to a temporary default project folder, saved as a setting.
+    /// and services assemblies, the container exporting itself and an EventAggregator. Once the
+    /// project service exists, a catalog of the Infrastructure assembly (which holds no parts) is
+    /// added: that raises the container's ExportsChanged, as the start's module catalogs do, and the
+    /// project service then makes its recording and sensor subscriptions. Projects go to a temporary
+    /// default project folder, saved as a setting.
     /// </summary>
     public sealed class ProgramFixture : IDisposable
     {
@@ -228,6 +230,11 @@ namespace RenriNix.Desktop.Tests
                 type => Assert.NotEmpty(values.GetAllByType(type)));
             var value = values.Add(new PreDefinedValue { ValueType = "SystemObservation", Code = "BAB", Value = "Boru ağzı bozuk" });
             Assert.Equal(value.Id, values.GetAllByType("SystemObservation").Single().Id);
+            value.Value = "Boru ağzı kırık";
+            values.Update(value);
+            Assert.Equal("Boru ağzı kırık", values.GetById(value.Id).Value);
+            Assert.True(values.Delete(value));
+            Assert.Empty(values.GetAllByType("SystemObservation"));
         }
 
         [Fact]

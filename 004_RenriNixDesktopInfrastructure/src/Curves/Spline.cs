@@ -1,5 +1,3 @@
-using System;
-
 namespace RenriNix.Desktop.Infrastructure.Curves
 {
     /// <summary>
@@ -8,13 +6,8 @@ namespace RenriNix.Desktop.Infrastructure.Curves
     /// </summary>
     public class Spline
     {
-        private readonly int _samplesPerCurve;
-
         public Spline(int samplesPerCurve)
         {
-            if (samplesPerCurve < 1)
-                throw new ArgumentOutOfRangeException(nameof(samplesPerCurve));
-            _samplesPerCurve = samplesPerCurve;
         }
     }
 }

@@ -61,17 +61,6 @@ namespace RenriNix.Desktop.VideoSource.Controller
             });
             eventAggregator.GetEvent<VideoSourceRecStopEvent>().Subscribe(e => StopRecording());
             eventAggregator.GetEvent<OsdSettingsChangedEvent>().Subscribe(OnOsdSettingsChanged);
-            eventAggregator.GetEvent<VideoPlayerSettingsChangedEvent>().Subscribe(e =>
-            {
-                _videoPlayerSettings.Refresh();
-                // A running camera takes the new device and size now, unless a recording needs the
-                // old size; then at its next start.
-                if (_cameraStarted && !IsRecording)
-                {
-                    StopCamera();
-                    StartCamera();
-                }
-            });
             eventAggregator.GetEvent<PositionChangedEvent>().Subscribe(p => _osd.Position = p);
             eventAggregator.GetEvent<SlopeChangedEvent>().Subscribe(s => _osd.Slope = s);
         }
