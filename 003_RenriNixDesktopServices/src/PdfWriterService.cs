@@ -150,6 +150,14 @@ namespace RenriNix.Desktop.Services
         /// </summary>
         public void ShowSlopeChart(Project project, Canal canal)
         {
+            // The chart reads the canal's stored readings and its project, which the project's
+            // canal list does not load; as in Write.
+            if (canal != null)
+            {
+                canal.Project = project;
+                canal.SensorData = _canalService.GetCanalSensorData(canal);
+            }
+
             if (canal != null && canal.SensorData.Count > 2 && SlopeChartProcess == null)
             {
                 // The temporary file's full path is combined with the canal folder; since it is
@@ -170,8 +178,6 @@ namespace RenriNix.Desktop.Services
 
                 document.Open();
 
-                // The chart's information table reads the canal's project, as in Write.
-                canal.Project = project;
                 var chartWriter = new PdfChartWriter(document, writer, canal);
                 chartWriter.Write();
 

@@ -499,12 +499,7 @@ namespace RenriNix.Desktop.ViewModels
             PdfWriterService writer = new PdfWriterService(_projectService.ActiveProject,
                 _projectService.ActiveProject.Canal.Select(s => s.Id).ToList(), _canalService);
 
-            // The chart needs the canal's stored readings, which the project's canal list does not
-            // load.
-            var canal = _projectService.GetActiveCanal();
-            if (canal != null)
-                canal.SensorData = _canalService.GetCanalSensorData(canal);
-            writer.ShowSlopeChart(_projectService.ActiveProject, canal);
+            writer.ShowSlopeChart(_projectService.ActiveProject, _projectService.GetActiveCanal());
         }
 
         private void OnPdfReport()
