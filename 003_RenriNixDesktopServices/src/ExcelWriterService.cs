@@ -341,17 +341,19 @@ namespace RenriNix.Desktop.Services
                     {
                         // The logo is added only when a path is set and the file exists. Otherwise
                         // the report is saved without a picture.
-                        Image logo = Image.FromFile(Project.ImgPath);
-                        if (logo != null)
+                        using (Image logo = Image.FromFile(Project.ImgPath))
                         {
-                            // The name "logo" is fixed. Each run starts from a freshly added
-                            // sheet, so no picture with this name already exists on it.
-                            ExcelPicture excelLogo = worksheet.Drawings.AddPicture("logo", logo);
-                            excelLogo.SetPosition(0, 0);
-                            // 636 by 80 pixels, placed at row 0 and column 0, fills the top band.
-                            // Row 1's 60-point height is 80 pixels at 96 DPI, and 636 pixels
-                            // roughly spans the adjusted widths of A to K.
-                            excelLogo.SetSize(636, 80);
+                            if (logo != null)
+                            {
+                                // The name "logo" is fixed. Each run starts from a freshly added
+                                // sheet, so no picture with this name already exists on it.
+                                ExcelPicture excelLogo = worksheet.Drawings.AddPicture("logo", logo);
+                                excelLogo.SetPosition(0, 0);
+                                // 636 by 80 pixels, placed at row 0 and column 0, fills the top band.
+                                // Row 1's 60-point height is 80 pixels at 96 DPI, and 636 pixels
+                                // roughly spans the adjusted widths of A to K.
+                                excelLogo.SetSize(636, 80);
+                            }
                         }
                     }
                 }
@@ -826,14 +828,16 @@ namespace RenriNix.Desktop.Services
                 {
                     if (File.Exists(Project.ImgPath))
                     {
-                        Image logo = Image.FromFile(Project.ImgPath);
-                        if (logo != null)
+                        using (Image logo = Image.FromFile(Project.ImgPath))
                         {
-                            ExcelPicture excelLogo = worksheet.Drawings.AddPicture("logo", logo);
-                            excelLogo.SetPosition(0, 0);
-                            // 958 by 173 pixels covers row 1, which is 130 points (about 173
-                            // pixels at 96 DPI), across the adjusted widths of A to N.
-                            excelLogo.SetSize(958, 173);
+                            if (logo != null)
+                            {
+                                ExcelPicture excelLogo = worksheet.Drawings.AddPicture("logo", logo);
+                                excelLogo.SetPosition(0, 0);
+                                // 958 by 173 pixels covers row 1, which is 130 points (about 173
+                                // pixels at 96 DPI), across the adjusted widths of A to N.
+                                excelLogo.SetSize(958, 173);
+                            }
                         }
                     }
                 }
