@@ -177,6 +177,8 @@ namespace RenriNix.Desktop.Services
             {
                 _connectionCheckTimer.Stop();
                 IPEndPoint remoteEP = new IPEndPoint(address, port);
+                // The socket of the last failed or dropped connection is released first.
+                client?.Close();
                 client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 client.BeginConnect(remoteEP, new AsyncCallback(ConnectCallback), client).AsyncWaitHandle.WaitOne();
                 _connectionCheckTimer.Start();

@@ -59,6 +59,7 @@ namespace RenriNix.Desktop.Services
             }
             catch
             {
+                result = false;
             }
             return result;
         }
@@ -138,9 +139,9 @@ namespace RenriNix.Desktop.Services
             return _canalRepository.AddCanalSensorData(data);
         }
 
-        public void RemoveCanalSensorData(SensorData data)
+        public bool RemoveCanalSensorData(SensorData data)
         {
-            _canalRepository.RemoveCanalSensorData(data);
+            return _canalRepository.RemoveCanalSensorData(data);
         }
 
     }

@@ -75,11 +75,14 @@ namespace RenriNix.Desktop.Services
                 if(_client.IsConnected)
                 {
                     double dMeter = 0;
-                    double.TryParse(_client.Request("DR4096", 1000), out dMeter);
+                    var meterRead = double.TryParse(_client.Request("DR4096", 1000), out dMeter);
                     double dSlope = 0;
-                    double.TryParse(_client.Request("R200", 1000), out dSlope);
-                    var sensorData = new SensorData { Meter = dMeter, Slope = dSlope };
-                    _eventAggregator.GetEvent<ControlPanelDataReceivedEvent>().Publish(sensorData);
+                    // A reading that cannot be parsed is not published as a measurement of 0.
+                    if (double.TryParse(_client.Request("R200", 1000), out dSlope) && meterRead)
+                    {
+                        var sensorData = new SensorData { Meter = dMeter, Slope = dSlope };
+                        _eventAggregator.GetEvent<ControlPanelDataReceivedEvent>().Publish(sensorData);
+                    }
                 }
             }
             catch (Exception)
@@ -158,9 +161,9 @@ namespace RenriNix.Desktop.Services
 
                 if (data.Meter != 0)
                 {
-                    if (Double.IsInfinity(Position))
-                        Position = 0;
                     Position = (data.Meter - _commonSettings.PositionZero) / _commonSettings.EncoderPulseInMeter * -1;
+                    if (Double.IsInfinity(Position) || Double.IsNaN(Position))
+                        Position = 0;
                 }
 
                 if (SlopeMeasureStarted)

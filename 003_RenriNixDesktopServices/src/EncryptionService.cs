@@ -24,9 +24,9 @@ namespace RenriNix.Desktop.Services
         public virtual string CreateSaltKey(int size)
         {
             // Generate a cryptographic random number
-            var rng = new RNGCryptoServiceProvider();
             var buff = new byte[size];
-            rng.GetBytes(buff);
+            using (var rng = new RNGCryptoServiceProvider())
+                rng.GetBytes(buff);
 
             // Return a Base64 string representation of the random number
             return Convert.ToBase64String(buff);
@@ -37,13 +37,20 @@ namespace RenriNix.Desktop.Services
         /// </summary>
         /// <param name="password">Password</param>
         /// <param name="saltkey">Salk key</param>
-        /// <param name="passwordFormat">Password format (hash algorithm)</param>
+        /// <param name="passwordFormat">Password format (hash algorithm); by default PBKDF2 (HMAC-SHA256,
+        /// 10000 iterations), which needs a salt of at least eight bytes</param>
         /// <returns>Password hash</returns>
-        public virtual string CreatePasswordHash(string password, string saltkey, string passwordFormat = "SHA1")
+        public virtual string CreatePasswordHash(string password, string saltkey, string passwordFormat = "PBKDF2")
         {
             if (String.IsNullOrEmpty(passwordFormat))
-                passwordFormat = "SHA1";
+                passwordFormat = "PBKDF2";
             var saltAndPassword = String.Concat(password, saltkey);
+
+            if (passwordFormat == "PBKDF2")
+            {
+                using (var pbkdf2 = new Rfc2898DeriveBytes(password, Encoding.UTF8.GetBytes(saltkey), 10000, HashAlgorithmName.SHA256))
+                    return BitConverter.ToString(pbkdf2.GetBytes(32)).Replace("-", "");
+            }
 
             var algorithm = HashAlgorithm.Create(passwordFormat);
             if (algorithm == null)
@@ -67,12 +74,14 @@ namespace RenriNix.Desktop.Services
             if (string.IsNullOrEmpty(encryptionPrivateKey))
                 encryptionPrivateKey = EncryptionKey;
 
-            var tDesAlg = new TripleDESCryptoServiceProvider();
-            tDesAlg.Key = new ASCIIEncoding().GetBytes(encryptionPrivateKey.Substring(0, 16));
-            tDesAlg.IV = new ASCIIEncoding().GetBytes(encryptionPrivateKey.Substring(8, 8));
+            using (var tDesAlg = new TripleDESCryptoServiceProvider())
+            {
+                tDesAlg.Key = new ASCIIEncoding().GetBytes(encryptionPrivateKey.Substring(0, 16));
+                tDesAlg.IV = new ASCIIEncoding().GetBytes(encryptionPrivateKey.Substring(8, 8));
 
-            var encryptedBinary = EncryptTextToMemory(plainText, tDesAlg.Key, tDesAlg.IV);
-            return Convert.ToBase64String(encryptedBinary);
+                var encryptedBinary = EncryptTextToMemory(plainText, tDesAlg.Key, tDesAlg.IV);
+                return Convert.ToBase64String(encryptedBinary);
+            }
         }
 
         /// <summary>
@@ -89,12 +98,14 @@ namespace RenriNix.Desktop.Services
             if (string.IsNullOrEmpty(encryptionPrivateKey))
                 encryptionPrivateKey = EncryptionKey;
 
-            var tDesAlg = new TripleDESCryptoServiceProvider();
-            tDesAlg.Key = new ASCIIEncoding().GetBytes(encryptionPrivateKey.Substring(0, 16));
-            tDesAlg.IV = new ASCIIEncoding().GetBytes(encryptionPrivateKey.Substring(8, 8));
+            using (var tDesAlg = new TripleDESCryptoServiceProvider())
+            {
+                tDesAlg.Key = new ASCIIEncoding().GetBytes(encryptionPrivateKey.Substring(0, 16));
+                tDesAlg.IV = new ASCIIEncoding().GetBytes(encryptionPrivateKey.Substring(8, 8));
 
-            var buffer = Convert.FromBase64String(cipherText);
-            return DecryptTextFromMemory(buffer, tDesAlg.Key, tDesAlg.IV);
+                var buffer = Convert.FromBase64String(cipherText);
+                return DecryptTextFromMemory(buffer, tDesAlg.Key, tDesAlg.IV);
+            }
         }
 
 
@@ -102,9 +113,10 @@ namespace RenriNix.Desktop.Services
 
         private byte[] EncryptTextToMemory(string data, byte[] key, byte[] iv)
         {
+            using (var tDes = new TripleDESCryptoServiceProvider())
             using (var ms = new MemoryStream())
             {
-                using (var cs = new CryptoStream(ms, new TripleDESCryptoServiceProvider().CreateEncryptor(key, iv), CryptoStreamMode.Write))
+                using (var cs = new CryptoStream(ms, tDes.CreateEncryptor(key, iv), CryptoStreamMode.Write))
                 {
                     var toEncrypt = new UnicodeEncoding().GetBytes(data);
 
@@ -117,12 +129,13 @@ namespace RenriNix.Desktop.Services
 
         private string DecryptTextFromMemory(byte[] data, byte[] key, byte[] iv)
         {
+            using (var tDes = new TripleDESCryptoServiceProvider())
             using (var ms = new MemoryStream(data))
             {
-                using (var cs = new CryptoStream(ms, new TripleDESCryptoServiceProvider().CreateDecryptor(key, iv), CryptoStreamMode.Read))
+                using (var cs = new CryptoStream(ms, tDes.CreateDecryptor(key, iv), CryptoStreamMode.Read))
                 {
                     var sr = new StreamReader(cs, new UnicodeEncoding());
-                    return sr.ReadLine();
+                    return sr.ReadToEnd();
                 }
             }
         }
@@ -132,9 +145,9 @@ namespace RenriNix.Desktop.Services
 
         public string Md5Hash(string text)
         {
-            var md5 = new MD5CryptoServiceProvider();
-            md5.ComputeHash(ASCIIEncoding.ASCII.GetBytes(text));
-            byte[] result = md5.Hash;
+            byte[] result;
+            using (var md5 = new MD5CryptoServiceProvider())
+                result = md5.ComputeHash(ASCIIEncoding.ASCII.GetBytes(text));
 
             StringBuilder strBuilder = new StringBuilder();
             foreach (byte t in result)

@@ -39,7 +39,8 @@ namespace RenriNix.Desktop.Services
         /// <summary>
         /// Builds the imaging summary: a logo row, a title, project name, city, neighbourhood and
         /// date, a column header on row 5, and data rows from row 6 onward. Any exception stops the
-        /// method silently, so the file may be neither saved nor opened.
+        /// method and reaches the caller with the report's name, so the file may be neither saved
+        /// nor opened.
         /// </summary>
         public void WriteProgress()
         {
@@ -53,7 +54,7 @@ namespace RenriNix.Desktop.Services
                 FileInfo file = new FileInfo(ExportPath);
                 // Opening the package on an existing file loads its current content. The sheet
                 // replacement below is what keeps a second run from piling onto the first.
-                ExcelPackage package = new ExcelPackage(file);
+                using ExcelPackage package = new ExcelPackage(file);
 
                 // Dropping any older sheet with this name lets Add below succeed, since EPPlus
                 // rejects a duplicate worksheet name. Other sheets in the same workbook are kept.
@@ -365,13 +366,16 @@ namespace RenriNix.Desktop.Services
                 // block skips this step.
                 System.Diagnostics.Process.Start(ExportPath);
             }
-            catch { }
+            catch (Exception e)
+            {
+                throw new Exception("İcmal raporu oluşturulamadı: " + e.Message, e);
+            }
         }
 
         /// <summary>
         /// Builds the progress payment sheet. It has a logo row, the company name, the payment and
         /// record numbers, a two-row column header on rows 5 and 6, and data from row 7. The file
-        /// naming, sheet replacement and silent failure work the same way as in WriteProgress.
+        /// naming, sheet replacement and reported failure work the same way as in WriteProgress.
         /// </summary>
         public void WriteOverview()
         {
@@ -382,7 +386,7 @@ namespace RenriNix.Desktop.Services
             try
             {
                 FileInfo file = new FileInfo(ExportPath);
-                ExcelPackage package = new ExcelPackage(file);
+                using ExcelPackage package = new ExcelPackage(file);
 
                 // An older sheet with this name is removed so that Add below does not fail on the
                 // duplicate name.
@@ -848,7 +852,10 @@ namespace RenriNix.Desktop.Services
                 // anything above threw.
                 System.Diagnostics.Process.Start(ExportPath);
             }
-            catch { }
+            catch (Exception e)
+            {
+                throw new Exception("Hakediş raporu oluşturulamadı: " + e.Message, e);
+            }
         }
 
         /// <summary>

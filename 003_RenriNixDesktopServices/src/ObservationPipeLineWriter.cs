@@ -200,7 +200,9 @@ namespace RenriNix.Desktop.Services
             cb.SetLineWidth((float)LineWidth);
 
             MemoryStream mrs = new MemoryStream();
-            Resources.flow_direction.Save(mrs, ImageFormat.Jpeg);
+            // Each read of the resource makes a new bitmap, released once it is copied.
+            using (var flowDirection = Resources.flow_direction)
+                flowDirection.Save(mrs, ImageFormat.Jpeg);
 
             var png2 = iTextSharp.text.Image.GetInstance(mrs.ToArray());
             png2.ScaleToFit(50, 100);

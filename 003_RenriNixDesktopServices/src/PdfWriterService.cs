@@ -73,7 +73,7 @@ namespace RenriNix.Desktop.Services
                 iTextSharpPdf.PdfWriter writer = null;
 
                 // Up to ten tries to attach the writer; if every try fails the whole run stops,
-                // not just this canal.
+                // not just this canal, and the file stream opened for it is closed.
                 for (int j = 0; j < 10; j++)
                 {
                     try
@@ -87,56 +87,70 @@ namespace RenriNix.Desktop.Services
                     }
                 }
 
-                if (writer == null) return;
-
-
-                document.Open();
-
-                // The demo watermark is attached after the document has opened, so it only reaches
-                // pages started after this point.
-                if (Utils.IsDemo)
+                if (writer == null)
                 {
-                    PdfWriterEvents waterMarkEvents = new PdfWriterEvents("DEMO");
-                    writer.PageEvent = waterMarkEvents;
+                    PdfFileStream.Close();
+                    return;
                 }
 
-                // The two description lines are joined with a newline; positions without a value
-                // count as zero.
-                Data = canal.CanalDetail.Select(s => new ObservationPipeLineData
+
+                try
                 {
-                    SectionNo = sectionNo,
-                    Id = s.Id,
-                    Code = s.Atv,
-                    Desc = string.Format("{1}{0}{2}", Environment.NewLine, s.Description, s.Description2),
-                    Position = s.Position.GetValueOrDefault(),
-                    Picture1 = s.Picture1,
-                    Picture2 = s.Picture2
-                }).ToList();
+                    document.Open();
 
-                var infoPdfWriter = new PdfProjectInfoWriter();
-                var reader = infoPdfWriter.Write(canal);
-                // The filled project information page comes first.
-                writer.DirectContent.AddTemplate(writer.GetImportedPage(reader, 1), 0, 0);
+                    // The demo watermark is attached after the document has opened, so it only reaches
+                    // pages started after this point.
+                    if (Utils.IsDemo)
+                    {
+                        PdfWriterEvents waterMarkEvents = new PdfWriterEvents("DEMO");
+                        writer.PageEvent = waterMarkEvents;
+                    }
 
-                // Fixed layout: a 400-point pipe height per page, 10-point font, 0.75 line width
-                // and a 115-point bottom margin.
-                var observationWriter = new ObservationPipeLineWriter(document, reader, writer, canal, Data, 400, 10, 0.75, 115);
-                observationWriter.Write();
+                    // The two description lines are joined with a newline; positions without a value
+                    // count as zero.
+                    Data = canal.CanalDetail.Select(s => new ObservationPipeLineData
+                    {
+                        SectionNo = sectionNo,
+                        Id = s.Id,
+                        Code = s.Atv,
+                        Desc = string.Format("{1}{0}{2}", Environment.NewLine, s.Description, s.Description2),
+                        Position = s.Position.GetValueOrDefault(),
+                        Picture1 = s.Picture1,
+                        Picture2 = s.Picture2
+                    }).ToList();
 
-                var observationPhotoWriter = new PdfObservationPhotoWriter(document, reader, writer, canal, Data, 10);
-                observationPhotoWriter.Write();
+                    var infoPdfWriter = new PdfProjectInfoWriter();
+                    var reader = infoPdfWriter.Write(canal);
+                    // The filled project information page comes first.
+                    writer.DirectContent.AddTemplate(writer.GetImportedPage(reader, 1), 0, 0);
 
-                var sensorData = _canalService.GetCanalSensorData(canal);
-                canal.SensorData = sensorData;
+                    // Fixed layout: a 400-point pipe height per page, 10-point font, 0.75 line width
+                    // and a 115-point bottom margin.
+                    var observationWriter = new ObservationPipeLineWriter(document, reader, writer, canal, Data, 400, 10, 0.75, 115);
+                    observationWriter.Write();
 
-                // The slope chart is added only when there are more than two sensor readings.
-                if (canal.SensorData.Count > 2)
-                {
-                    var chartWriter = new PdfChartWriter(document, writer, canal);
-                    chartWriter.Write();
+                    var observationPhotoWriter = new PdfObservationPhotoWriter(document, reader, writer, canal, Data, 10);
+                    observationPhotoWriter.Write();
+
+                    var sensorData = _canalService.GetCanalSensorData(canal);
+                    canal.SensorData = sensorData;
+
+                    // The slope chart is added only when there are more than two sensor readings.
+                    if (canal.SensorData.Count > 2)
+                    {
+                        var chartWriter = new PdfChartWriter(document, writer, canal);
+                        chartWriter.Write();
+                    }
+
+                    document.Close();
                 }
-
-                document.Close();
+                catch
+                {
+                    // A section that fails leaves the document unfinished; its file stream is
+                    // closed, so the partial file is not held open.
+                    PdfFileStream.Close();
+                    throw;
+                }
 
                 Process.Start(outputPath);
 

@@ -97,8 +97,8 @@ namespace RenriNix.Desktop.Services
         {
             CommonSettings = commonSettings.Settings;
             _compositionContainer = compositionContainer;
-            // The recording and sensor subscriptions are only made when the container's exports
-            // change, not here.
+            // The recording and sensor subscriptions are only made the first time the container's
+            // exports change, not here.
             _compositionContainer.ExportsChanged += Container_ExportsChanged;
             _eventAggregator = eventAggregator;
             _projectRepository = projectRepository;
@@ -110,6 +110,8 @@ namespace RenriNix.Desktop.Services
 
         private void Container_ExportsChanged(object sender, ExportsChangeEventArgs ecea)
         {
+            // Once only, so a later change of exports does not subscribe the handlers again.
+            _compositionContainer.ExportsChanged -= Container_ExportsChanged;
             // Fetches the aggregator again from the container, replacing the one passed to the
             // constructor.
             _eventAggregator = _compositionContainer.GetExportedValueOrDefault<IEventAggregator>();
@@ -246,6 +248,7 @@ namespace RenriNix.Desktop.Services
 
                 // The stored project becomes active, which publishes ActiveProjectChangedEvent.
                 LoadProject(project.Id);
+                isCreate = true;
             }
             catch (Exception e)
             {

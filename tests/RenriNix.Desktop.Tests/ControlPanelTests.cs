@@ -56,6 +56,13 @@ namespace RenriNix.Desktop.Tests
                 Assert.Equal(4, panel.Position);
                 // The register is set so that the next reading gives the same position.
                 Assert.Equal("-4000", plc.Request("DR4096", 1000));
+
+                // An empty slope register gives no reading, rather than a slope of 0.
+                var readings = new List<SensorData>();
+                program.Events.GetEvent<ControlPanelDataReceivedEvent>().Subscribe(readings.Add);
+                plc.Poke("R200", "", 1000);
+                System.Threading.Thread.Sleep(1200);
+                Assert.DoesNotContain(readings, r => r.Slope == 0);
             }
         }
 
@@ -103,10 +110,12 @@ namespace RenriNix.Desktop.Tests
         public void EncryptionRoundTripsAndHashesKnownTexts()
         {
             var encryption = new EncryptionService();
-            var cipher = encryption.EncryptText("Gizli şifre");
-            Assert.NotEqual("Gizli şifre", cipher);
-            Assert.Equal("Gizli şifre", encryption.DecryptText(cipher));
-            Assert.Equal("F86BEC57560514A042D651529941C2F1C7FB5587", encryption.CreatePasswordHash("parola", "tuz"));
+            var cipher = encryption.EncryptText("Gizli şifre\nikinci satır");
+            Assert.NotEqual("Gizli şifre\nikinci satır", cipher);
+            Assert.Equal("Gizli şifre\nikinci satır", encryption.DecryptText(cipher));
+            // Without a named format the password is stretched with PBKDF2 (HMAC-SHA256, 10000 rounds).
+            Assert.Equal("42A3E9FD432C9C48FF8A0B3D705439C74AFFC9B1DF1E6DE3C9D81DAA2A9B9574", encryption.CreatePasswordHash("parola", "tuztuztuz"));
+            Assert.Equal("F86BEC57560514A042D651529941C2F1C7FB5587", encryption.CreatePasswordHash("parola", "tuz", "SHA1"));
             Assert.Throws<ArgumentException>(() => encryption.CreatePasswordHash("parola", "tuz", "YOK"));
             Assert.Equal("9ab3b2d4bf20ddadcd45d816d2dfadf9", encryption.Md5Hash("RenriNix"));
             Assert.Equal(16, Convert.FromBase64String(encryption.CreateSaltKey(16)).Length);

@@ -108,7 +108,7 @@ namespace RenriNix.Desktop.Tests
         private Project NewProject(string name)
         {
             var project = new Project { Name = name, CityId = 34, DistrictId = 34, Neighborhood = "Moda", Date = new DateTime(2020, 5, 1), ImgPath = _program.NewPicture("logo-source.jpg") };
-            _projects.CreateProject(project);
+            Assert.True(_projects.CreateProject(project));
             return project;
         }
 
@@ -245,8 +245,12 @@ namespace RenriNix.Desktop.Tests
             _projects.SetActiveCanal(NewCanal(project.Id, "B2", "B3", 40));
             project = _projects.ActiveProject;
             var writer = new ExcelWriterService(project, project.Canal.Select(c => c.Id).OrderBy(i => i).ToList());
-            writer.WriteProgress();
-            writer.WriteOverview();
+            // Mono has no program here to open a saved workbook with: only that last step may fail.
+            foreach (Action write in new Action[] { writer.WriteProgress, writer.WriteOverview })
+            {
+                var opening = Record.Exception(write);
+                Assert.True(opening == null || opening.InnerException is System.ComponentModel.Win32Exception, opening?.ToString());
+            }
 
             var folder = Path.Combine(project.Path, "Raporlar");
             using (var package = new ExcelPackage(new FileInfo(Path.Combine(folder, "Excel_Raporu_Icmal_Raporu.xlsx"))))
@@ -265,6 +269,13 @@ namespace RenriNix.Desktop.Tests
                 Assert.Equal(new[] { "1", "Fatih", "Moda", "Gül Sokak", "B1", "B2", "Y", 25.5.ToString("N") }, new[] { "A7", "E7", "F7", "G7", "H7", "I7", "K7", "M7" }.Select(c => sheet.Cells[c].Text));
                 Assert.Equal("2", sheet.Cells["A8"].Text);
                 Assert.Equal(8, sheet.Dimension.End.Row);
+            }
+            // A report still held open by the spreadsheet program is not written, and the caller is told.
+            using (new FileStream(Path.Combine(folder, "Excel_Raporu_Icmal_Raporu.xlsx"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                var failure = Assert.Throws<Exception>(() => writer.WriteProgress());
+                Assert.StartsWith("İcmal raporu oluşturulamadı", failure.Message);
+                Assert.IsType<IOException>(failure.InnerException);
             }
         }
 

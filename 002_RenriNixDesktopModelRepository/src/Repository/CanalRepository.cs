@@ -342,9 +342,9 @@ END";
             }
         }
         /// <summary>
-        /// Failures are swallowed, so the caller cannot tell whether the reading was removed.
+        /// False when the delete fails, as ClearCanalSensorData reports it.
         /// </summary>
-        public void RemoveCanalSensorData(SensorData data)
+        public bool RemoveCanalSensorData(SensorData data)
         {
             try
             {
@@ -353,8 +353,9 @@ END";
                     string statement = "DELETE FROM dbo.SensorData WHERE Id = @Id";
                     connection.Execute(statement, new { data.Id });
                 }
+                return true;
             }
-            catch { }
+            catch { return false; }
         }
         public List<SensorData> GetCanalSensorData(Canal canal)
         {

@@ -18,6 +18,7 @@ namespace RenriNix.Desktop.ModelRepository.Validation
     public class ValidatableBindableBase : BindableBase, INotifyDataErrorInfo
     {
         private ErrorsContainer<string> _errorsContainer;
+        private static readonly HashSet<Type> MetadataProviderTypes = new HashSet<Type>();
 
         public IEnumerable GetErrors(string propertyName)
         {
@@ -110,9 +111,10 @@ namespace RenriNix.Desktop.ModelRepository.Validation
 
         public bool ValidateProperties()
         {
-            // Registering this provider makes attributes declared on a MetadataType companion
-            // class visible to TypeDescriptor as if declared here.
-            TypeDescriptor.AddProvider(new AssociatedMetadataTypeTypeDescriptionProvider(GetType()), GetType());
+            // Registering this provider, once per type, makes attributes declared on a MetadataType
+            // companion class visible to TypeDescriptor as if declared here.
+            if (MetadataProviderTypes.Add(GetType()))
+                TypeDescriptor.AddProvider(new AssociatedMetadataTypeTypeDescriptionProvider(GetType()), GetType());
             var propertiesToValidate = TypeDescriptor.GetProperties(this)
                                                      .Cast<PropertyDescriptor>()
                                                      .Where(s => s.Attributes.Cast<Attribute>()

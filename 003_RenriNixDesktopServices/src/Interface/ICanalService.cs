@@ -49,7 +49,7 @@ namespace RenriNix.Desktop.Services.Interface
 
         bool AddCanalSensorData(SensorData data);
 
-        void RemoveCanalSensorData(SensorData data);
+        bool RemoveCanalSensorData(SensorData data);
 
         #endregion Sensor Data
     }

@@ -126,7 +126,7 @@ namespace RenriNix.Desktop.Services.Pdf
                 // resource is missing too, the stream stays empty and GetInstance will throw.
                 if (Utils.IsExistFile(photo.FilePath))
                 {
-                    using (FileStream fileStream = new FileStream(photo.FilePath, FileMode.Open))
+                    using (FileStream fileStream = new FileStream(photo.FilePath, FileMode.Open, FileAccess.Read))
                     {
                         fileStream.CopyTo(imageStream);
                     }

@@ -96,7 +96,7 @@ namespace RenriNix.Desktop.Services.Pdf
             {
                 try
                 {
-                    using (FileStream fileStream = new FileStream(canal.Project.ImgPath, FileMode.Open))
+                    using (FileStream fileStream = new FileStream(canal.Project.ImgPath, FileMode.Open, FileAccess.Read))
                     {
                         var imageStream = new MemoryStream();
                         fileStream.CopyTo(imageStream);

@@ -33,7 +33,7 @@ namespace RenriNix.Desktop.ModelRepository.Repository.Interface
         /// </summary>
         bool ClearCanalSensorData(int canalId);
         bool AddCanalSensorData(SensorData data);
-        void RemoveCanalSensorData(SensorData data);
+        bool RemoveCanalSensorData(SensorData data);
         List<SensorData> GetCanalSensorData(Canal canal);
     }
 }
