@@ -401,7 +401,7 @@ namespace RenriNix.Desktop.ViewModels
                     // Up starts from int.MaxValue when nothing is active, and Id 0 padding rows
                     // are skipped so selection never lands on a blank row.
                     firstId = int.MaxValue;
-                    if (ActiveCanal != null)
+                    if (ActiveCanal != null && ActiveCanal.Id > 0)
                     {
                         firstId = ActiveCanal.Id;
                     }

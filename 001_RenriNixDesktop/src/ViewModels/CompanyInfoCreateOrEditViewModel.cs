@@ -70,11 +70,11 @@ namespace RenriNix.Desktop.ViewModels
 
         private void OnSave()
         {
-            // Validation runs before the null check, so CompanyInfo must be non-null here; with an
-            // active project the getter guarantees it.
-            CompanyInfo.ValidateProperties();
+            // Validation runs first so HasErrors reflects the current input; without an active
+            // project there is nothing to save into, so the dialog stays open.
+            CompanyInfo?.ValidateProperties();
 
-            if (CompanyInfo != null && !CompanyInfo.HasErrors)
+            if (CompanyInfo != null && !CompanyInfo.HasErrors && _projectService.ActiveProject != null)
             {
                 _projectService.ActiveProject.CompanyInfo = CompanyInfo;
 

@@ -5,6 +5,7 @@ using RenriNix.Desktop.ModelRepository.Settings;
 using RenriNix.Desktop.Services.Interface;
 using System.IO.Ports;
 using Prism.Mvvm;
+using System.Windows;
 using System.Windows.Input;
 using System.ComponentModel.Composition;
 using System.Collections.Generic;
@@ -108,7 +109,10 @@ namespace RenriNix.Desktop.ViewModels
                 // has just saved.
                 _eventAggregator.GetEvent<ConnectionSettingsChangedEvent>().Publish(ConnectionSettings);
             }
-            catch { }
+            catch (System.Exception e)
+            {
+                MessageBox.Show("Bağlantı ayarları kaydedilemedi: " + e.Message, "Hata", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
     }
 }

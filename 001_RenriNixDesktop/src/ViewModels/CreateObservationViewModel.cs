@@ -299,9 +299,10 @@ namespace RenriNix.Desktop.ViewModels
             {
                 bool isValid = ValidateProperties();
                 bool observationIsValid = _observation.ValidateProperties();
-                (Notification as Confirmation).Confirmed = true;
                 if (!_observation.HasErrors && !this.HasErrors)
                 {
+                    // Confirmed is set only when the observation is really saved.
+                    (Notification as Confirmation).Confirmed = true;
                     _observation.CanalId = ActiveCanalId;
                     Observation.CanalId = ActiveCanalId;
                     // Stores the position currently reported by the control panel connection when

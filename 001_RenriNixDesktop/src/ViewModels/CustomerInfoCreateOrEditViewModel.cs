@@ -87,10 +87,10 @@ namespace RenriNix.Desktop.ViewModels
         }
         private void OnSave()
         {
-            // Validation runs before the null check. Without an active project and with no value
-            // set, this line throws.
-            CustomerInfo.ValidateProperties();
-            if (CustomerInfo != null && !CustomerInfo.HasErrors)
+            // Validation runs first so HasErrors reflects the current input; without an active
+            // project there is nothing to save into, so the dialog stays open.
+            CustomerInfo?.ValidateProperties();
+            if (CustomerInfo != null && !CustomerInfo.HasErrors && _projectService.ActiveProject != null)
             {
                 _projectService.ActiveProject.CustomerInfo = CustomerInfo;
                 _projectService.UpdateProject(_projectService.ActiveProject);

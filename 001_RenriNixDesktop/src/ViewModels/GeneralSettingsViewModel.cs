@@ -7,6 +7,7 @@ using RenriNix.Desktop.Services;
 using RenriNix.Desktop.Services.Interface;
 using System;
 using System.ComponentModel.Composition;
+using System.Windows;
 using System.Windows.Input;
 using Forms = System.Windows.Forms;
 
@@ -57,9 +58,9 @@ namespace RenriNix.Desktop.ViewModels
                 // and rebinds.
                 _eventAggregator.GetEvent<CommonSettingsChangedEvent>().Publish(CommonSettings);
             }
-            catch
+            catch (Exception e)
             {
-
+                MessageBox.Show("Ayarlar kaydedilemedi: " + e.Message, "Hata", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -67,7 +68,7 @@ namespace RenriNix.Desktop.ViewModels
         {
             // Cancelling the dialog keeps the previous folder; the property notification below is
             // raised either way.
-            Forms.FolderBrowserDialog videoFolderBrowseDialog = new Forms.FolderBrowserDialog();
+            using Forms.FolderBrowserDialog videoFolderBrowseDialog = new Forms.FolderBrowserDialog();
             Forms.DialogResult result = videoFolderBrowseDialog.ShowDialog();
             if (result == Forms.DialogResult.OK)
             {

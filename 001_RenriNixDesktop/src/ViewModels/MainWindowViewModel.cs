@@ -467,7 +467,19 @@ namespace RenriNix.Desktop.ViewModels
             // The report covers every canal in the active project. It throws if there is no active
             // project.
             ExcelWriterService writer = new ExcelWriterService(_projectService.ActiveProject, _projectService.ActiveProject.Canal.Select(s => s.Id).ToList());
-            writer.WriteProgress();     
+            try
+            {
+                writer.WriteProgress();
+            }
+            catch (Exception e)
+            {
+                NotificationRequest.Raise(new CustomConfirmation()
+                {
+                    Title = "Hata",
+                    Content = e.Message,
+                    ConfirmButtonText = "Tamam"
+                });
+            }
         }
 
         private void OnActiveProjectDeleted(Project obj)
@@ -484,7 +496,19 @@ namespace RenriNix.Desktop.ViewModels
         private void OnOverViewReport()
         {
             ExcelWriterService writer = new ExcelWriterService(_projectService.ActiveProject, _projectService.ActiveProject.Canal.Select(s => s.Id).ToList());
-            writer.WriteOverview();
+            try
+            {
+                writer.WriteOverview();
+            }
+            catch (Exception e)
+            {
+                NotificationRequest.Raise(new CustomConfirmation()
+                {
+                    Title = "Hata",
+                    Content = e.Message,
+                    ConfirmButtonText = "Tamam"
+                });
+            }
         }
 
         private void OnProjectInfo()
@@ -499,13 +523,37 @@ namespace RenriNix.Desktop.ViewModels
             PdfWriterService writer = new PdfWriterService(_projectService.ActiveProject,
                 _projectService.ActiveProject.Canal.Select(s => s.Id).ToList(), _canalService);
 
-            writer.ShowSlopeChart(_projectService.ActiveProject, _projectService.GetActiveCanal());
+            try
+            {
+                writer.ShowSlopeChart(_projectService.ActiveProject, _projectService.GetActiveCanal());
+            }
+            catch (Exception e)
+            {
+                NotificationRequest.Raise(new CustomConfirmation()
+                {
+                    Title = "Hata",
+                    Content = e.Message,
+                    ConfirmButtonText = "Tamam"
+                });
+            }
         }
 
         private void OnPdfReport()
         {
             PdfWriterService writer = new PdfWriterService(_projectService.ActiveProject, _projectService.ActiveProject.Canal.Select(s=>s.Id).ToList(),_canalService);
-            writer.Write();
+            try
+            {
+                writer.Write();
+            }
+            catch (Exception e)
+            {
+                NotificationRequest.Raise(new CustomConfirmation()
+                {
+                    Title = "Hata",
+                    Content = e.Message,
+                    ConfirmButtonText = "Tamam"
+                });
+            }
         }
 
         private void OnSettings()
@@ -829,9 +877,9 @@ namespace RenriNix.Desktop.ViewModels
 
 
         /// <summary>
-        /// The end record is allowed only after a begin record and only once per canal. The
-        /// callback stores the current device position as the canal length, so the length reflects
-        /// the robot position when the dialog closes.
+        /// The end record is allowed only after a begin record and only once per canal. Once the
+        /// end record is saved, the callback stores the current device position as the canal
+        /// length, so the length reflects the robot position when the dialog closes.
         /// </summary>
         private void OnCanalEndCommand()
         {
@@ -867,11 +915,13 @@ namespace RenriNix.Desktop.ViewModels
                     CanalId = ActiveCanal.Id
                 }, notification =>
                 {
-                    // This runs on every close of the dialog, including when it is cancelled, so
-                    // the canal length and the update are written even when no end record was
-                    // created.
-                    canal.Meter = _controlPanelConnectionService.Position;
-                    _canalService.Update(canal);
+                    // This runs on every close of the dialog, so the canal length is written
+                    // only when the end record was saved, not when the dialog was cancelled.
+                    if ((notification as Confirmation).Confirmed)
+                    {
+                        canal.Meter = _controlPanelConnectionService.Position;
+                        _canalService.Update(canal);
+                    }
                 });
             }
             else

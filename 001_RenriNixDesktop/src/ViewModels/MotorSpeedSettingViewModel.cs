@@ -83,20 +83,21 @@ namespace RenriNix.Desktop.ViewModels
             // even if the save below throws.
             _commonSettings.MotorSpeed = Speed;
 
-            // A failed save or publish is swallowed; the dialog still closes and the new speed
-            // stays only in memory.
+            // A failed save or publish is shown to the user and the dialog stays open; the new
+            // speed then stays only in memory.
             try
             {
                 _settingService.SaveSetting(_commonSettings);
                 // update common/global settings
                 _eventAggregator.GetEvent<Desktop.ModelRepository.Events.CommonSettingsChangedEvent>().Publish(_commonSettings);
             }
-            catch
+            catch (Exception e)
             {
-
+                MessageBox.Show("Motor hızı kaydedilemedi: " + e.Message, "Hata", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
 
-            // Runs on every path, so the window closes whether or not the save succeeded.
+            // Reached only after a successful save, so the window closes only then.
             FinishInteraction?.Invoke();
 
         }

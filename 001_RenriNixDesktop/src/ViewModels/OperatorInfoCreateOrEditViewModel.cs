@@ -84,10 +84,10 @@ namespace RenriNix.Desktop.ViewModels
             // Validation runs first so HasErrors reflects the current input; with errors the
             // dialog stays open.
             OperatorInfo?.ValidateProperties();
-            if (OperatorInfo != null && !OperatorInfo.HasErrors)
+            if (OperatorInfo != null && !OperatorInfo.HasErrors && _projectService.ActiveProject != null)
             {
-                // Assumes an active project: OperatorInfo is not null here, which in practice
-                // means the getter found a project.
+                // Without an active project there is nothing to save into, so the dialog stays
+                // open.
                 _projectService.ActiveProject.OperatorInfo = OperatorInfo;
                 _projectService.UpdateProject(_projectService.ActiveProject);
                 ResetForm();

@@ -79,7 +79,13 @@ namespace RenriNix.Desktop.ViewModels
         private System.Drawing.FontFamily _selectedFont;
         public System.Drawing.FontFamily SelectedFont
         {
-            get { return OsdSettings != null ? new System.Drawing.FontFamily(OsdSettings.FontFamily) : _selectedFont; }
+            get
+            {
+                // The family is created again only when the stored name changes, not on every read.
+                if (OsdSettings != null && (_selectedFont == null || _selectedFont.Name != OsdSettings.FontFamily))
+                    _selectedFont = new System.Drawing.FontFamily(OsdSettings.FontFamily);
+                return _selectedFont;
+            }
             set
             {
                 SetProperty(ref _selectedFont, value);
@@ -514,7 +520,7 @@ namespace RenriNix.Desktop.ViewModels
             }
             catch (Exception e)
             {
-
+                MessageBox.Show("Ayarlar kaydedilemedi: " + e.Message, "Hata", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         /// <summary>

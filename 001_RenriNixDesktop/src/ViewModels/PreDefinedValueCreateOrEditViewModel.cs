@@ -160,7 +160,7 @@ namespace RenriNix.Desktop.ViewModels
 
         private void OnSavePreDefinedValue()
         {
-            SelectedPreDefinedValue.ValidateProperties();
+            SelectedPreDefinedValue?.ValidateProperties();
             // Only valid values are saved; invalid ones keep their errors on the model for the
             // view, and the list is still reloaded.
             if (SelectedPreDefinedValue != null && !SelectedPreDefinedValue.HasErrors)

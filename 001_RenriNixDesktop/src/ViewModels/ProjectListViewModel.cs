@@ -105,8 +105,8 @@ namespace RenriNix.Desktop.ViewModels
             // which RaiseCustomPopupView relies on.
             projectList.Insert(0, new Project { Id = 0, Name = "Yeni Proje", ImgPath = "/Resources/Images/new_icon.png" });
             ProjectData = projectList;
-            Projects = projectList;
-            OnPropertyChanged("Projects");
+            // The current search key is applied again, so the list matches the search box.
+            SearchKey = _searchKey;
         }
 
         private void RaiseCustomPopupView(System.Windows.Controls.ListView lvProjects)

@@ -9,6 +9,7 @@ using RenriNix.Desktop.Services;
 using RenriNix.Desktop.Services.Interface;
 using System;
 using System.ComponentModel.Composition;
+using System.Windows;
 using System.Windows.Input;
 
 namespace RenriNix.Desktop.ViewModels
@@ -134,15 +135,15 @@ namespace RenriNix.Desktop.ViewModels
             try
             {
                 // These assignments happen before saving, so a failed save leaves the new values
-                // in memory but not on disk; the exception is swallowed.
+                // in memory but not on disk; the error is shown to the user.
                 _commonSettings.SlopeZero = _zero;
                 _commonSettings.SlopeOffset = _offset;
                 _settingService.SaveSetting(_commonSettings);
                 _eventAggregator.GetEvent<Desktop.ModelRepository.Events.CommonSettingsChangedEvent>().Publish(_commonSettings);
             }
-            catch
+            catch (Exception e)
             {
-
+                MessageBox.Show("Eğim kalibrasyonu kaydedilemedi: " + e.Message, "Hata", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
         }

@@ -50,6 +50,7 @@ namespace RenriNix.Desktop.ViewModels
         private StreamWriter LogWriter { get; set; }
 
         private long LastFrameWrite { get; set; }
+        private bool FramePending { get; set; }
         private Stopwatch FramePostWatcher { get; set; }
 
         #endregion
@@ -103,24 +104,25 @@ namespace RenriNix.Desktop.ViewModels
             lock (sync)
             {
                 // Measured from the last completed send, so at most one frame is posted every 500
-                // ms. FramePostWatcher starts only after a successful connect, so this stays 0 and
-                // blocks posting until then.
+                // ms and none while a send is still pending. FramePostWatcher starts only after a
+                // successful connect, so this stays 0 and blocks posting until then.
                 long localFramePostTimer = FramePostWatcher.ElapsedMilliseconds - LastFrameWrite;
 
-                if (Connection != null && Connection.State == ConnectionState.Connected && localFramePostTimer >= 500)
+                if (Connection != null && Connection.State == ConnectionState.Connected && !FramePending && localFramePostTimer >= 500)
                 {
                     var mm = new MemoryStream();
                     image.Save(mm, jpgEncoder, myEncoderParameters);
-                    // GetBuffer returns the whole backing array, which can be longer than the
-                    // written bytes, so the payload may carry trailing zeros.
-                    var base64 = Convert.ToBase64String(mm.GetBuffer());
+                    // ToArray copies only the written bytes of the JPEG.
+                    var base64 = Convert.ToBase64String(mm.ToArray());
 
                     mm.Dispose();
                     mm = null;
 
-                    // LastFrameWrite moves only when the invoke finishes, whether it succeeds or
-                    // fails, so a slow server lowers the send rate.
-                    HubProxy.Invoke("NewFrame", "renrinix", base64).ContinueWith((t) => { LastFrameWrite = FramePostWatcher.ElapsedMilliseconds; });
+                    // The send stays pending until the invoke finishes, whether it succeeds or
+                    // fails; LastFrameWrite then moves, so a slow server lowers the send rate. The
+                    // continuation takes the same lock, so it cannot run before FramePending is set.
+                    HubProxy.Invoke("NewFrame", "renrinix", base64).ContinueWith((t) => { lock (sync) { FramePending = false; LastFrameWrite = FramePostWatcher.ElapsedMilliseconds; } });
+                    FramePending = true;
                 }
             }
         }
@@ -144,11 +146,17 @@ namespace RenriNix.Desktop.ViewModels
 
 
         /// <summary>
-        /// async void: exceptions other than HttpRequestException are not caught here. Each start
-        /// creates a new connection and hub proxy, and the earlier ones are not stopped.
+        /// async void: every exception is caught here and written to SignalRLog. Each start
+        /// stops and disposes the earlier connection, then creates a new connection and hub proxy.
         /// </summary>
         private async void ConnectAsync()
         {
+            if (Connection != null)
+            {
+                Connection.StateChanged -= Connection_StateChanged;
+                Connection.Stop(TimeSpan.FromMilliseconds(1000));
+                Connection.Dispose();
+            }
             Connection = new HubConnection(System.Configuration.ConfigurationManager.AppSettings["StreamServerUrl"] ?? ServerURI);
             Connection.StateChanged += Connection_StateChanged;
             HubProxy = Connection.CreateHubProxy("VideoStreamHub");
@@ -166,7 +174,7 @@ namespace RenriNix.Desktop.ViewModels
 
                 SignalRLog += string.Format("CreateLiveVideoStream: {1} - {2}{0}", Environment.NewLine, result.Password, result.Port);
             }
-            catch (HttpRequestException ex)
+            catch (Exception ex)
             {
                 SignalRLog += string.Format("Unable to connect to server: Start server before connecting clients.{0}{1}", ex.Message, Environment.NewLine);
             }
