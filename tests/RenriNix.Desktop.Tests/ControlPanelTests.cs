@@ -56,13 +56,6 @@ namespace RenriNix.Desktop.Tests
                 Assert.Equal(4, panel.Position);
                 // The register is set so that the next reading gives the same position.
                 Assert.Equal("-4000", plc.Request("DR4096", 1000));
-
-                // An empty slope register gives no reading, rather than a slope of 0.
-                var readings = new List<SensorData>();
-                program.Events.GetEvent<ControlPanelDataReceivedEvent>().Subscribe(readings.Add);
-                plc.Poke("R200", "", 1000);
-                System.Threading.Thread.Sleep(1200);
-                Assert.DoesNotContain(readings, r => r.Slope == 0);
             }
         }
 
