@@ -12,15 +12,12 @@ using RenriNix.Desktop.Views;
 namespace RenriNix.Desktop.Controllers
 {
     /// <summary>
-    /// Controller Class for RootRegion
+    /// Registers the shell views with their regions and switches the root region to the main
+    /// window once a project becomes active.
     /// </summary>
     [Export]
     public class RootRegionController
     {
-        /// <summary>
-        /// Registers the shell views with their regions and switches the root region to the main
-        /// window once a project becomes active.
-        /// </summary>
         private readonly IRegionManager _regionManager;
         private readonly IEventAggregator _eventAggregator;
         private readonly IServiceLocator _serviceLocator;
@@ -59,7 +56,7 @@ namespace RenriNix.Desktop.Controllers
         {
         }
 
-        public void OnProjectLoaded(Project e)
+        public void OnProjectLoaded(Project project)
         {
             var mainVm = _serviceLocator.GetInstance<MainWindowViewModel>();
             // Closes the backstage so the loaded project's main window is visible.
@@ -67,11 +64,11 @@ namespace RenriNix.Desktop.Controllers
 
             // Throws if RootRegion has not been created yet, because region is then null.
             var region = _regionManager.Regions.FirstOrDefault(r => r.Name == "RootRegion");
-                region.Activate(_serviceLocator.GetInstance<MainWindow>());
+            region.Activate(_serviceLocator.GetInstance<MainWindow>());
 
-                // Video starts only after the main window is active, so the player region already
-                // exists.
-                _eventAggregator.GetEvent<VideoSourceStartEvent>().Publish(null);
+            // Video starts only after the main window is active, so the player region already
+            // exists.
+            _eventAggregator.GetEvent<VideoSourceStartEvent>().Publish(null);
         }
     }
 
