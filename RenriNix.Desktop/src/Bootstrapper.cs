@@ -48,9 +48,8 @@ namespace RenriNix.Desktop
                 new AssemblyCatalog(typeof(VideoProcessorController).Assembly),
                 new AssemblyCatalog(typeof(Camera.CameraDevice).Assembly)));
 
-            foreach (var view in container.GetExports<object, IViewRegionRegistration>().OrderBy(v => v.Metadata.Order))
+            foreach (var export in container.GetExports<object, IViewRegionRegistration>().OrderBy(v => v.Metadata.Order))
             {
-                var export = view;
                 regionManager.RegisterViewWithRegion(export.Metadata.RegionName, () => export.Value);
             }
 
