@@ -64,7 +64,7 @@ namespace RenriNix.Desktop.Views
                     // With no selection SelectedIndex is -1, so the first item is checked.
                     int nextIndex = dgCanal.SelectedIndex + 1;
                     //判断表格行是否有焦点，如果有继续向下处理
-                    DataGridRow dataGridRow = SelectionChangeControl(e.OriginalSource as DependencyObject);
+                    DataGridRow dataGridRow = FindContainingRow(e.OriginalSource as DependencyObject);
                     if (dataGridRow != null && dgCanal.Items.Count > nextIndex)
                     {
                         //获取表格焦点变更行
@@ -92,7 +92,7 @@ namespace RenriNix.Desktop.Views
         private void dgCanal_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             //判断表格行是否有焦点，如果有继续向下处理
-            DataGridRow dataGridRow = SelectionChangeControl(e.OriginalSource as DependencyObject);
+            DataGridRow dataGridRow = FindContainingRow(e.OriginalSource as DependencyObject);
             if (dataGridRow != null)
             {
                 //表格焦点变更前行
@@ -109,10 +109,10 @@ namespace RenriNix.Desktop.Views
         /// Returns the row containing the event source, or null if a column header or the root
         /// comes first.
         /// </summary>
-        private DataGridRow SelectionChangeControl(DependencyObject dep)
+        private DataGridRow FindContainingRow(DependencyObject dep)
         {
             for (; dep != null && !(dep is DataGridRow) && !(dep is System.Windows.Controls.Primitives.DataGridColumnHeader); dep = VisualTreeHelper.GetParent(dep)) ;
-            return dep is DataGridRow ? dep as DataGridRow : null;
+            return dep as DataGridRow;
         }
 
         private void dgCanal_SelectionChanged(object sender, SelectionChangedEventArgs e)
