@@ -82,15 +82,15 @@ namespace RenriNix.Desktop.ViewModels
                     {
                         // The match ignores leading and trailing spaces on both sides. A
                         // predefined value keeps its own code in Atv. Free text gets an empty Atv.
-                        var seledtedPreDefObservation = PreDefinedObservations.Where(s => s.Value.Trim() == value.Trim()).FirstOrDefault();
-                        if (seledtedPreDefObservation != null)
+                        var matchingObservation = PreDefinedObservations.Where(s => s.Value.Trim() == value.Trim()).FirstOrDefault();
+                        if (matchingObservation != null)
                         {
                             // If the text matches a predefined value but no observation exists,
                             // nothing is stored and the old selection stays.
                             if (_observation != null)
                             {
-                                _observation.Description = seledtedPreDefObservation.Value;
-                                _observation.Atv = seledtedPreDefObservation.Code;
+                                _observation.Description = matchingObservation.Value;
+                                _observation.Atv = matchingObservation.Code;
                                 SetProperty(ref _selectedPreDefinedObservation, value.Trim());
                             }
                         }
@@ -297,8 +297,8 @@ namespace RenriNix.Desktop.ViewModels
             // Confirmed is left unchanged.
             if (ActiveCanalId > 0 && _observation != null)
             {
-                bool isValid = ValidateProperties();
-                bool observationIsValid = _observation.ValidateProperties();
+                ValidateProperties();
+                _observation.ValidateProperties();
                 if (!_observation.HasErrors && !this.HasErrors)
                 {
                     // Confirmed is set only when the observation is really saved.
