@@ -313,24 +313,24 @@ namespace RenriNix.Desktop.ViewModels
             if (!e.Handled)
             {
                 Panel panel = (Panel)sender;
-                OsdItem _element = (OsdItem)e.Data.GetData("Object");
-                if (panel != null && _element != null)
+                OsdItem droppedItem = (OsdItem)e.Data.GetData("Object");
+                if (panel != null && droppedItem != null)
                 {
-                    var item = OsdSettings.OsdItems.FirstOrDefault(s => s.Key == _element.Key);
+                    var item = OsdSettings.OsdItems.FirstOrDefault(s => s.Key == droppedItem.Key);
                     if (item != null)
-                        item = _element;
+                        item = droppedItem;
 
                     OutlinedTextBlock element = null;
                     // The cast assumes every child of VideoFrame is an OutlinedTextBlock whose Tag
                     // is an OsdItem.
-                    foreach (OutlinedTextBlock newItem in _osdSettingsControl.VideoFrame.Children)
+                    foreach (OutlinedTextBlock child in _osdSettingsControl.VideoFrame.Children)
                     {
-                        if ((newItem.Tag as OsdItem).Key == _element.Key)
-                            element = newItem;
+                        if ((child.Tag as OsdItem).Key == droppedItem.Key)
+                            element = child;
                     }
                     if (element == null)
                     {
-                        element = new OutlinedTextBlock { Text = _element.PreviewText, Tag = _element };
+                        element = new OutlinedTextBlock { Text = droppedItem.PreviewText, Tag = droppedItem };
                         SetOutlinedTextBlockElement(element);
                         _osdSettingsControl.VideoFrame.Children.Add(element);
                     }
@@ -341,7 +341,7 @@ namespace RenriNix.Desktop.ViewModels
                     element.InvalidateVisual();
                     // SelectedOsdItem must be set before the positions are written, because
                     // UpdateOsdItemSetting copies from it.
-                    SelectedOsdItem = _element;
+                    SelectedOsdItem = droppedItem;
                     SelectedOsdItem.IsEnabled = true;
                     SelectedOsdItem.LeftPosition = Convert.ToInt32(Canvas.GetLeft(selectedOutlinedElement) / _videoFrameScaleRatio);
                     SelectedOsdItem.TopPosition = Convert.ToInt32(Canvas.GetTop(selectedOutlinedElement) / _videoFrameScaleRatio);
@@ -371,11 +371,11 @@ namespace RenriNix.Desktop.ViewModels
                         break;
                     }
                 }
-                foreach (var newItem in this._osdSettingsControl.VideoFrame.Children)
+                foreach (var child in this._osdSettingsControl.VideoFrame.Children)
                 {
-                    if (newItem is OutlinedTextBlock && (newItem as OutlinedTextBlock).Tag as OsdItem != null && ((newItem as OutlinedTextBlock).Tag as OsdItem).Key == osdItem.Key)
+                    if (child is OutlinedTextBlock && (child as OutlinedTextBlock).Tag as OsdItem != null && ((child as OutlinedTextBlock).Tag as OsdItem).Key == osdItem.Key)
                     {
-                        selectedOutlinedElement = newItem as OutlinedTextBlock;
+                        selectedOutlinedElement = child as OutlinedTextBlock;
                         selectedOutlinedElement.Background = Brushes.Violet;
                         break;
                     }
@@ -552,9 +552,9 @@ namespace RenriNix.Desktop.ViewModels
 
             if (!string.IsNullOrEmpty(VideoPlayerSettings.Resulotion))
             {
-                var settings = VideoPlayerSettings.Resulotion.Split('|').Select(s => Convert.ToDouble(s)).ToArray();
-                frameWidth = settings[0];
-                frameHeight = settings[1];
+                var resolution = VideoPlayerSettings.Resulotion.Split('|').Select(s => Convert.ToDouble(s)).ToArray();
+                frameWidth = resolution[0];
+                frameHeight = resolution[1];
             }
 
             if (_osdSettingsControl != null)
