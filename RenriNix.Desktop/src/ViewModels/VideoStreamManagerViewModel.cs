@@ -110,13 +110,12 @@ namespace RenriNix.Desktop.ViewModels
 
                 if (Connection != null && Connection.State == ConnectionState.Connected && !FramePending && localFramePostTimer >= 500)
                 {
-                    var mm = new MemoryStream();
-                    image.Save(mm, jpgEncoder, myEncoderParameters);
+                    var jpegStream = new MemoryStream();
+                    image.Save(jpegStream, jpgEncoder, myEncoderParameters);
                     // ToArray copies only the written bytes of the JPEG.
-                    var base64 = Convert.ToBase64String(mm.ToArray());
+                    var base64 = Convert.ToBase64String(jpegStream.ToArray());
 
-                    mm.Dispose();
-                    mm = null;
+                    jpegStream.Dispose();
 
                     // The send stays pending until the invoke finishes, whether it succeeds or
                     // fails; LastFrameWrite then moves, so a slow server lowers the send rate. The
