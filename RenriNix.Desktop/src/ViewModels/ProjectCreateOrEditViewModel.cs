@@ -115,8 +115,8 @@ namespace RenriNix.Desktop.ViewModels
                     return noImageImg;
                 }
 
-                var fullPath = new System.IO.FileInfo(Project.ImgPath);
-                if (!fullPath.Exists)
+                var imageFile = new System.IO.FileInfo(Project.ImgPath);
+                if (!imageFile.Exists)
                 {
                     var noImageImg = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/RenriNix.Desktop;component/Resources/Images/no_image.png"));
                     noImageImg.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
@@ -213,7 +213,7 @@ namespace RenriNix.Desktop.ViewModels
                 }
                 else
                 {
-                    var result = _projectService.CreateProject(Project);
+                    _projectService.CreateProject(Project);
                 }
                 // The form is reset before closing so the next open starts blank.
                 ResetForm();
@@ -245,7 +245,7 @@ namespace RenriNix.Desktop.ViewModels
             var openFileDialog = new System.Windows.Forms.OpenFileDialog();
             openFileDialog.Filter = "Resim Dosyaları|*.jpg";
             openFileDialog.Multiselect = false;
-            var result = openFileDialog.ShowDialog();
+            openFileDialog.ShowDialog();
             // A cancelled dialog leaves FileName empty, so the current image is kept.
             if (!String.IsNullOrEmpty(openFileDialog.FileName))
             {
@@ -261,7 +261,7 @@ namespace RenriNix.Desktop.ViewModels
         {
             var folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog();
             folderBrowserDialog.SelectedPath = Project.Path;
-            var result = folderBrowserDialog.ShowDialog();
+            folderBrowserDialog.ShowDialog();
             // SelectedPath starts with the current Path, so cancelling leaves it unchanged.
             if (!String.IsNullOrEmpty(folderBrowserDialog.SelectedPath))
             {
