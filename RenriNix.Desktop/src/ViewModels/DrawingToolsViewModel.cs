@@ -170,13 +170,13 @@ namespace RenriNix.Desktop.ViewModels
 
         private void OnSetTool(string tool)
         {
-            bool isCreateCanal = Canvas.CanalExist();
+            bool canalExists = Canvas.CanalExist();
             // Only one canal shape is allowed. Choosing Canal again moves through None to Pointer,
             // so the tool change is always registered.
-            if (tool == "Canal" & isCreateCanal)
+            if (tool == "Canal" & canalExists)
             {
-                Canvas.Tool = (ToolType)Enum.Parse(typeof(ToolType), "None");
-                Canvas.Tool = (ToolType)Enum.Parse(typeof(ToolType), "Pointer");
+                Canvas.Tool = ToolType.None;
+                Canvas.Tool = ToolType.Pointer;
             }
             else
                 Canvas.Tool = (ToolType)Enum.Parse(typeof(ToolType), tool);
