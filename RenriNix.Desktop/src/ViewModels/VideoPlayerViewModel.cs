@@ -135,11 +135,11 @@ namespace RenriNix.Desktop.ViewModels
 
         private void OnStartVideoRecord()
         {
-            var vm = ServiceLocator.Current.GetInstance<VideoProcessorController>();
+            var videoProcessorController = ServiceLocator.Current.GetInstance<VideoProcessorController>();
             // A single command toggles recording. While the controller records and IsRecords is
             // false it publishes pause, otherwise start. Only the stop command writes IsRecords
             // here.
-            if (vm.IsRecording && !IsRecords)
+            if (videoProcessorController.IsRecording && !IsRecords)
             {
                 _eventAggregator.GetEvent<VideoSourceRecPauseEvent>().Publish(_projectService.GetActiveCanal());
             }
