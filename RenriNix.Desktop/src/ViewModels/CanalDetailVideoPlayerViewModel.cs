@@ -93,7 +93,7 @@ namespace RenriNix.Desktop.ViewModels
 
         }
 
-        Action _finishInterAction;
+        Action _finishInteraction;
         public Action FinishInteraction
         {
             get
@@ -102,12 +102,12 @@ namespace RenriNix.Desktop.ViewModels
                 // dialog takes the close action.
                 _timer.IsEnabled = false;
                 _timer.Stop();
-                return _finishInterAction;
+                return _finishInteraction;
             }
 
             set
             {
-                _finishInterAction = value;
+                _finishInteraction = value;
             }
         }
 
