@@ -188,7 +188,7 @@ namespace RenriNix.Desktop.ViewModels
 
         public ICommand PositionResetCommand { get; set; }
 
-        public ICommand ProjectInfoCommnad { get; set; }
+        public ICommand ProjectInfoCommand { get; set; }
 
         public ICommand OverViewReportCommand { get; set; }
 
@@ -298,7 +298,7 @@ namespace RenriNix.Desktop.ViewModels
             AddNewCanalCommand = new DelegateCommand(OnAddNewCanal);
             ManHoleMeasureCommand = new DelegateCommand(OnManHoleMeasure);
             ShowOsdInfoCommand = new DelegateCommand(OnShowOsdInfoCommand);
-            StreetPictureCommand = new DelegateCommand(OnStreetPictureCommnand);
+            StreetPictureCommand = new DelegateCommand(OnStreetPictureCommand);
             CanalBeginCommand = new DelegateCommand(OnCanalBeginCommand);
             CanalEndCommand = new DelegateCommand(OnCanalEndCommand);
             TextObservationCommand = new DelegateCommand(OnTextObservationCommand);
@@ -314,7 +314,7 @@ namespace RenriNix.Desktop.ViewModels
             PdfReportCommand = new DelegateCommand(OnPdfReport);
             SlopeChartCommand = new DelegateCommand(OnSlopeChart);
             CanalCrackCommand = new DelegateCommand(OnCanalCrack);
-            ProjectInfoCommnad = new DelegateCommand(OnProjectInfo);
+            ProjectInfoCommand = new DelegateCommand(OnProjectInfo);
             OverViewReportCommand = new DelegateCommand(OnOverViewReport);
             ProgressReportCommand = new DelegateCommand(OnProgressReport);
             EncoderCalibrationCommand = new DelegateCommand(OnEncoderCalibrationCommand);
@@ -998,7 +998,7 @@ namespace RenriNix.Desktop.ViewModels
         /// A street picture is taken only before the inspection starts, so it is refused once a
         /// begin or end record exists.
         /// </summary>
-        private void OnStreetPictureCommnand()
+        private void OnStreetPictureCommand()
         {
             var canal = _projectService.GetActiveCanal();
 
