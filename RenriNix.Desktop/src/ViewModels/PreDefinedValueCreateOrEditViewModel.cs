@@ -29,7 +29,7 @@ namespace RenriNix.Desktop.ViewModels
         private readonly IPreDefinedValueService _preDefinedValueService;
         private readonly IEventAggregator _eventAggregator;
 
-        private List<PreDefinedValue> _predDefinedValueDataSource;
+        private List<PreDefinedValue> _preDefinedValueDataSource;
         private PreDefinedValue _selectedPreDefinedValue;
         private PreDefinedValueType _preDefinedValueType;
         private string _header;
@@ -39,10 +39,10 @@ namespace RenriNix.Desktop.ViewModels
 
         public ICommand DeletePreDefinedValue { get; set; }
 
-        public List<PreDefinedValue> PredDefinedValueDataSource
+        public List<PreDefinedValue> PreDefinedValueDataSource
         {
-            get { return _predDefinedValueDataSource; }
-            set { SetProperty(ref _predDefinedValueDataSource, value); }
+            get { return _preDefinedValueDataSource; }
+            set { SetProperty(ref _preDefinedValueDataSource, value); }
         }
 
         public PreDefinedValue SelectedPreDefinedValue
@@ -152,10 +152,10 @@ namespace RenriNix.Desktop.ViewModels
         {
             // The service is queried by the enum's name as text, so renaming an enum member
             // changes which stored rows match.
-            PredDefinedValueDataSource = _preDefinedValueService.GetAllByType(PreDefinedValueType.ToString());
+            PreDefinedValueDataSource = _preDefinedValueService.GetAllByType(PreDefinedValueType.ToString());
             // SetProperty raises no change notification when it is given the same list instance,
             // so a notification is raised explicitly to make the view re-read the list.
-            OnPropertyChanged(() => PredDefinedValueDataSource);
+            OnPropertyChanged(() => PreDefinedValueDataSource);
         }
 
         private void OnSavePreDefinedValue()
