@@ -327,11 +327,11 @@ namespace RenriNix.Desktop.ViewModels
             {
                 _controlPanelConnectionService.ResetPositon();
 
-                var c = projectService.GetActiveCanal();
+                var canal = projectService.GetActiveCanal();
 
-                if (c != null && c.SensorData != null)
+                if (canal != null && canal.SensorData != null)
                 {
-                    _canalService.ClearCanalSensorData(c.Id);
+                    _canalService.ClearCanalSensorData(canal.Id);
                 }
             });
         
@@ -482,7 +482,7 @@ namespace RenriNix.Desktop.ViewModels
             }
         }
 
-        private void OnActiveProjectDeleted(Project obj)
+        private void OnActiveProjectDeleted(Project project)
         {
             // After the active project is deleted, the backstage is reopened on its first tab. The
             // BackStageIsOpen setter reloads the project list. The explicit notifications are
@@ -570,10 +570,10 @@ namespace RenriNix.Desktop.ViewModels
         /// </summary>
         private void OnCanalDeflection()
         {
-            var c = _projectService.GetActiveCanal();
-            if (c != null)
+            var canal = _projectService.GetActiveCanal();
+            if (canal != null)
             {
-                if (!c.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.EntryFlueObservation))
+                if (!canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.EntryFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -585,7 +585,7 @@ namespace RenriNix.Desktop.ViewModels
                     return;
                 }
 
-                if (c.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.ExitFlueObservation))
+                if (canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.ExitFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -597,14 +597,14 @@ namespace RenriNix.Desktop.ViewModels
                     return;
                 }
 
-                DrawingToolsWindow dtv = new DrawingToolsWindow();
+                DrawingToolsWindow drawingToolsWindow = new DrawingToolsWindow();
                 var vm = CommonServiceLocator.ServiceLocator.Current.GetInstance<DrawingToolsViewModel>();
                 // The shared DrawingToolsViewModel is configured before the window is shown. The
                 // window is expected to bind to that same instance from the locator.
                 vm.ObservationType = CanalDetailType.CanalDeflectionMeasure;
                 // Cleared so that an image captured by an earlier observation is not reused.
                 vm.CaptureImageSource = null;
-                dtv.ShowDialog();
+                drawingToolsWindow.ShowDialog();
             }
             else
             {
@@ -624,10 +624,10 @@ namespace RenriNix.Desktop.ViewModels
         /// </summary>
         private void OnCanalCrack()
         {
-            var c = _projectService.GetActiveCanal();
-            if (c != null)
+            var canal = _projectService.GetActiveCanal();
+            if (canal != null)
             {
-                if (!c.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.EntryFlueObservation))
+                if (!canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.EntryFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -639,7 +639,7 @@ namespace RenriNix.Desktop.ViewModels
                     return;
                 }
 
-                if (c.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.ExitFlueObservation))
+                if (canal.CanalDetail.Any(s=>s.CanalDetailType == CanalDetailType.ExitFlueObservation))
                 {
                     NotificationRequest.Raise(new CustomConfirmation()
                     {
@@ -651,11 +651,11 @@ namespace RenriNix.Desktop.ViewModels
                     return;
                 }
 
-                DrawingToolsWindow dtv = new DrawingToolsWindow();
+                DrawingToolsWindow drawingToolsWindow = new DrawingToolsWindow();
                 var vm = CommonServiceLocator.ServiceLocator.Current.GetInstance<DrawingToolsViewModel>();
                 vm.ObservationType = CanalDetailType.CanalCrackMeasure;
                 vm.CaptureImageSource = null;
-                dtv.Show();
+                drawingToolsWindow.Show();
             }
             else
             {
