@@ -93,7 +93,7 @@ namespace RenriNix.Desktop.ViewModels
 
         #region Function
 
-        private void OnProjectChanged(Project obj)
+        private void OnProjectChanged(Project project)
         {
             LoadProjects();
         }

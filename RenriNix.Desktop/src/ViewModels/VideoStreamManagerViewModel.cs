@@ -179,7 +179,7 @@ namespace RenriNix.Desktop.ViewModels
             }
         }
 
-        void Connection_StateChanged(StateChange obj)
+        void Connection_StateChanged(StateChange stateChange)
         {
             SignalRLog += string.Format("State:{0}{1}", Connection.State, Environment.NewLine);
         }
