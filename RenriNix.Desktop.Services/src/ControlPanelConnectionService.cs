@@ -223,7 +223,7 @@ namespace RenriNix.Desktop.Services
             _readTimer.Start();
         }
 
-        public void ResetPositon()
+        public void ResetPosition()
         {
             Position = 0;
             try

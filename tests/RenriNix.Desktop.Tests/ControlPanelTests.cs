@@ -48,7 +48,7 @@ namespace RenriNix.Desktop.Tests
                     return panel.Slope == 30;
                 });
 
-                panel.ResetPositon();
+                panel.ResetPosition();
                 Assert.Equal(("0", "0", 0d), (plc.Request("DR4096", 1000), plc.Request("M1941", 1000), panel.Position));
                 Assert.Equal(0, program.Get<ISettingService>().LoadSetting<CommonSettings>().PositionZero);
 

@@ -10,9 +10,9 @@ namespace RenriNix.Desktop.Services.Interface
         bool SlopeMeasureStarted { get; set; }
 
         /// <summary>
-        /// Zeroes the measured position; the member name is spelled ResetPositon.
+        /// Zeroes the measured position.
         /// </summary>
-        void ResetPositon();
+        void ResetPosition();
 
         /// <summary>
         /// Position is read-only for clients; slope can also be set.

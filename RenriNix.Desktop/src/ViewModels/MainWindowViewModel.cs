@@ -325,7 +325,7 @@ namespace RenriNix.Desktop.ViewModels
             // If the canal has no loaded SensorData, the clear is skipped.
             PositionResetCommand = new DelegateCommand(() =>
             {
-                _controlPanelConnectionService.ResetPositon();
+                _controlPanelConnectionService.ResetPosition();
 
                 var c = projectService.GetActiveCanal();
 
