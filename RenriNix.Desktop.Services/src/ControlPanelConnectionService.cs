@@ -213,8 +213,8 @@ namespace RenriNix.Desktop.Services
             {
                 if (_client.IsConnected)
                 {
-                    var uIntArrayStr = Convert.ToInt32(_commonSettings.PositionZero - _commonSettings.EncoderPulseInMeter * position).ToString();
-                    _client.Poke("DR4096", uIntArrayStr, 1000);
+                    var positionValue = Convert.ToInt32(_commonSettings.PositionZero - _commonSettings.EncoderPulseInMeter * position).ToString();
+                    _client.Poke("DR4096", positionValue, 1000);
                 }
             }
             catch (Exception)
