@@ -66,13 +66,13 @@ namespace RenriNix.Desktop.Services
             PipeWidth = 12;
             BottomMargin = bottomMargin;
 
-            MemoryStream mrs = new MemoryStream(Resources.GOTHIC);
-            MemoryStream mrsb = new MemoryStream(Resources.GOTHICB);
+            MemoryStream normalFontStream = new MemoryStream(Resources.GOTHIC);
+            MemoryStream boldFontStream = new MemoryStream(Resources.GOTHICB);
 
             // Fonts are embedded with the Cp1254 encoding so Turkish characters in comments are
             // rendered.
-            iTextSharpPdf.BaseFont gothicFont = iTextSharpPdf.BaseFont.CreateFont("GOTHIC.TTF", "Cp1254", true, true, mrs.ToArray(), null);
-            iTextSharpPdf.BaseFont gothicBFont = iTextSharpPdf.BaseFont.CreateFont("GOTHICB.TTF", "Cp1254", true, true, mrsb.ToArray(), null);
+            iTextSharpPdf.BaseFont gothicFont = iTextSharpPdf.BaseFont.CreateFont("GOTHIC.TTF", "Cp1254", true, true, normalFontStream.ToArray(), null);
+            iTextSharpPdf.BaseFont gothicBFont = iTextSharpPdf.BaseFont.CreateFont("GOTHICB.TTF", "Cp1254", true, true, boldFontStream.ToArray(), null);
             NormalFont = new iTextSharp.text.Font(gothicFont, (float)FontSize, iTextSharp.text.Font.NORMAL, new iTextSharp.text.BaseColor(65, 138, 179));
             BoldFont = new iTextSharp.text.Font(gothicBFont, (float)FontSize, iTextSharp.text.Font.NORMAL, new iTextSharp.text.BaseColor(65, 138, 179));
             
@@ -138,7 +138,7 @@ namespace RenriNix.Desktop.Services
                 {
                     // Layout positions count from the pipe bottom; the bottom margin and manhole
                     // size are added to get page coordinates.
-                    var textY = ((double)observation.TextPosition + (BottomMargin + ManHoleSize)) + FontSize;
+                    var textY = (observation.TextPosition + (BottomMargin + ManHoleSize)) + FontSize;
                     var pipeLineY = observation.PipeLinePosition + (BottomMargin + ManHoleSize);
 
                     WriteText(observation.Position.ToString("N"), new iTextSharp.text.Rectangle(155, (float)textY, 200, (float)textY - 50), iTextSharp.text.Element.ALIGN_RIGHT);
@@ -199,21 +199,21 @@ namespace RenriNix.Desktop.Services
 
             cb.SetLineWidth((float)LineWidth);
 
-            MemoryStream mrs = new MemoryStream();
+            MemoryStream flowDirectionStream = new MemoryStream();
             // Each read of the resource makes a new bitmap, released once it is copied.
             using (var flowDirection = Resources.flow_direction)
-                flowDirection.Save(mrs, ImageFormat.Jpeg);
+                flowDirection.Save(flowDirectionStream, ImageFormat.Jpeg);
 
-            var png2 = iTextSharp.text.Image.GetInstance(mrs.ToArray());
-            png2.ScaleToFit(50, 100);
-            png2.SetAbsolutePosition(80, 300);
+            var flowDirectionImage = iTextSharp.text.Image.GetInstance(flowDirectionStream.ToArray());
+            flowDirectionImage.ScaleToFit(50, 100);
+            flowDirectionImage.SetAbsolutePosition(80, 300);
 
             if (!IsDownStream)
             {
-                png2.RotationDegrees = 180f;
+                flowDirectionImage.RotationDegrees = 180f;
             }
 
-            PdfDocument.Add(png2);
+            PdfDocument.Add(flowDirectionImage);
         }
 
         /// <summary>
