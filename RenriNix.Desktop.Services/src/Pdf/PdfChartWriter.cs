@@ -122,18 +122,18 @@ namespace RenriNix.Desktop.Services.Pdf
                 ductDiameter = ductDiameter / 1000;
             }
 
-            var memoryStream1 = new System.IO.MemoryStream(Resources.GOTHIC);
-            var memoryStream2 = new System.IO.MemoryStream(Resources.GOTHICB);
+            var normalFontStream = new System.IO.MemoryStream(Resources.GOTHIC);
+            var boldFontStream = new System.IO.MemoryStream(Resources.GOTHICB);
             // CP1254 with an embedded font is used so that Turkish characters in labels and table
             // cells render correctly.
-            var baseFont1 = BaseFont.CreateFont("GOTHIC.TTF", "Cp1254", true, true, memoryStream1.ToArray(), null);
-            var baseFont2 = BaseFont.CreateFont("GOTHICB.TTF", "Cp1254", true, true, memoryStream2.ToArray(), null);
+            var normalBaseFont = BaseFont.CreateFont("GOTHIC.TTF", "Cp1254", true, true, normalFontStream.ToArray(), null);
+            var boldBaseFont = BaseFont.CreateFont("GOTHICB.TTF", "Cp1254", true, true, boldFontStream.ToArray(), null);
 
 
             FontColor = new BaseColor(65, 138, 179);
 
-            NormalFont = new iTextSharp.text.Font(baseFont1, FontSize, iTextSharp.text.Font.NORMAL, FontColor);
-            BoldFont = new iTextSharp.text.Font(baseFont2, FontSize, iTextSharp.text.Font.NORMAL, FontColor);
+            NormalFont = new iTextSharp.text.Font(normalBaseFont, FontSize, iTextSharp.text.Font.NORMAL, FontColor);
+            BoldFont = new iTextSharp.text.Font(boldBaseFont, FontSize, iTextSharp.text.Font.NORMAL, FontColor);
 
             _points = new List<Vector>(1024);
             _spline = new Spline(SAMPLES_PER_CURVE);
@@ -423,7 +423,7 @@ namespace RenriNix.Desktop.Services.Pdf
                 // above.
                 var meterDif = (item.Meter - lastMeter);
                 lastMeter = item.Meter;
-                // The filtered slope drives the altitude, but line 389 stores the raw slope.
+                // The filtered slope drives the altitude, but the raw slope is stored below.
                 filteredSlope = SimpleKalman.Update(item.Slope);
                 // The rise over one segment is sin(filtered slope in degrees) times the distance
                 // travelled. For example, 2° over 10 m gives about 0.349 m.
@@ -558,7 +558,7 @@ namespace RenriNix.Desktop.Services.Pdf
 
             // A missing operator yields an empty OperatorInfo, so the name cell is filled from its
             // Name and Surname.
-            var oInfo = Canal.Project.OperatorInfo == null ? new OperatorInfo() : Canal.Project.OperatorInfo;
+            var operatorInfo = Canal.Project.OperatorInfo == null ? new OperatorInfo() : Canal.Project.OperatorInfo;
 
             cell_tmp = new PdfPCell(new Phrase($"Operator", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
@@ -566,7 +566,7 @@ namespace RenriNix.Desktop.Services.Pdf
             cell_tmp.VerticalAlignment = 5;
             s_tmp.AddCell(cell_tmp);
 
-            cell_tmp = new PdfPCell(new Phrase($": {oInfo.Name} {oInfo.Surname}", NormalFont));
+            cell_tmp = new PdfPCell(new Phrase($": {operatorInfo.Name} {operatorInfo.Surname}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = 0;
             cell_tmp.VerticalAlignment = 5;
@@ -590,7 +590,7 @@ namespace RenriNix.Desktop.Services.Pdf
             cell_tmp.VerticalAlignment = 5;
             s_tmp.AddCell(cell_tmp);
 
-            cell_tmp = new PdfPCell(new Phrase($": {Convert.ToDouble(Canal.Meter).ToString("N")} m", NormalFont));
+            cell_tmp = new PdfPCell(new Phrase($": {Canal.Meter.ToString("N")} m", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = 0;
             cell_tmp.VerticalAlignment = 5;
