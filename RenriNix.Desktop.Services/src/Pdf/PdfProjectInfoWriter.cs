@@ -129,7 +129,7 @@ namespace RenriNix.Desktop.Services.Pdf
             ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(canal.ExitFlue, normalFontData), 330, 604, 0);
             ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(canal.DuctType, normalFontData), 457, 604, 0);
             ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(project.City.Name, normalFontData), 152, 587, 0);
-            ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(Convert.ToDouble(canal.Meter).ToString("N"), normalFontData), 330, 587, 0);
+            ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(canal.Meter.ToString("N"), normalFontData), 330, 587, 0);
             ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(canal.ControlType, normalFontData), 457, 587, 0);
 
             cb = stamper.GetOverContent(3);
@@ -148,7 +148,7 @@ namespace RenriNix.Desktop.Services.Pdf
             ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(canal.ExitFlue, normalFontData), 330, 672, 0);
             ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(canal.DuctType, normalFontData), 457, 672, 0);
             ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(project.City.Name, normalFontData), 152, 654, 0);
-            ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(Convert.ToDouble(canal.Meter).ToString("N"), normalFontData), 330, 654, 0);
+            ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(canal.Meter.ToString("N"), normalFontData), 330, 654, 0);
             ColumnText.ShowTextAligned(cb, Element.ALIGN_LEFT, new Phrase(canal.ControlType, normalFontData), 457, 654, 0);
 
             // The memory stream is kept open after the stamper closes so that it can be rewound
