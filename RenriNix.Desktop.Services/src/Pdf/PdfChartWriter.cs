@@ -504,56 +504,56 @@ namespace RenriNix.Desktop.Services.Pdf
             cell_tmp.PaddingBottom = 6f;
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.Colspan = 6;
-            cell_tmp.HorizontalAlignment = 1;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_CENTER;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("Şehir", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 2;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {Canal.Project.City.Name}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 0;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("Cadde/Sokak", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 2;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {Canal.Street}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 0;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("Tarih", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 2;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {Canal.Date.ToString("dd.MM.yyy")}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 0;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("Mahalle", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 2;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {Canal.Project.Neighborhood}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 0;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             // A missing operator yields an empty OperatorInfo, so the name cell is filled from its
@@ -562,62 +562,62 @@ namespace RenriNix.Desktop.Services.Pdf
 
             cell_tmp = new PdfPCell(new Phrase($"Operator", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 2;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {operatorInfo.Name} {operatorInfo.Surname}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 0;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("Çap/Kesit", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 2;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {Canal.DuctDiameter}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 0;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("Gidilen Mesafe(m)", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 2;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {Canal.Meter.ToString("N")} m", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 0;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("Eğim(%)", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 2;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {canalSlope:N}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 0;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("İrtifa Farkı(m)", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 2;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {canalAltitude:N} m", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
-            cell_tmp.HorizontalAlignment = 0;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
 
@@ -626,8 +626,8 @@ namespace RenriNix.Desktop.Services.Pdf
             cell_tmp.PaddingTop = 6f;
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.Colspan = 6;
-            cell_tmp.HorizontalAlignment = 1;
-            cell_tmp.VerticalAlignment = 5;
+            cell_tmp.HorizontalAlignment = Element.ALIGN_CENTER;
+            cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
             s_tmp.AddCell(cell_tmp);
 
             // The table is written at an absolute position, horizontally centred, with its top 30
