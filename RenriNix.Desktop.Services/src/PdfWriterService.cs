@@ -63,9 +63,8 @@ namespace RenriNix.Desktop.Services
                 {
                     PdfFileStream = new FileStream(outputPath, FileMode.Create);
                 }
-                catch (System.Exception ex)
+                catch (System.Exception)
                 {
-                    var message = ex.Message;
                     continue;
                 }
 
