@@ -124,9 +124,9 @@ namespace RenriNix.Desktop.Services
                     {
                         var distance = observation.TextPosition - LastObservationTextEnd(observation);
                         var index = ScaledData.IndexOf(observation);
-                        var o = ScaledData[index - 1];
+                        var previousObservation = ScaledData[index - 1];
 
-                        MoveUpObservationTexts(o, distance);
+                        MoveUpObservationTexts(previousObservation, distance);
                     }
 
                     continue;
