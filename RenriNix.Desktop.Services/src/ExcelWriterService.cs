@@ -282,7 +282,7 @@ namespace RenriNix.Desktop.Services
                 {
                     // Ids are matched against the project's sections one at a time. A duplicate id
                     // in the list produces a duplicate row.
-                    Canal x = Project.Canal.FirstOrDefault(s => s.Id == item);
+                    Canal canal = Project.Canal.FirstOrDefault(s => s.Id == item);
 
                     // Data starts at row 6, directly under the single header row 5. For example,
                     // the third id (i = 2) lands on row 8 and is numbered "3".
@@ -292,20 +292,20 @@ namespace RenriNix.Desktop.Services
                     // than as a number.
                     worksheet.Cells["A" + rowIndex.ToString()].Value = (i + 1).ToString();
                     worksheet.Cells["B" + rowIndex.ToString() + ":D" + rowIndex.ToString()].Merge = true;
-                    worksheet.Cells["B" + rowIndex.ToString() + ":D" + rowIndex.ToString()].Value = x.Street;
-                    worksheet.Cells["E" + rowIndex.ToString()].Value = x.EntryFlue;
+                    worksheet.Cells["B" + rowIndex.ToString() + ":D" + rowIndex.ToString()].Value = canal.Street;
+                    worksheet.Cells["E" + rowIndex.ToString()].Value = canal.EntryFlue;
                     worksheet.Cells["F" + rowIndex.ToString() + ":G" + rowIndex.ToString()].Merge = true;
-                    worksheet.Cells["F" + rowIndex.ToString() + ":G" + rowIndex.ToString()].Value = x.ExitFlue;
-                    worksheet.Cells["H" + rowIndex.ToString()].Value = x.DuctDiameter;
-                    worksheet.Cells["I" + rowIndex.ToString()].Value = x.Meter.ToString("N");
-                    worksheet.Cells["J" + rowIndex.ToString()].Value = x.Meter.ToString("N");
-                    worksheet.Cells["K" + rowIndex.ToString()].Value = x.Date.ToString("dd.MM.yyy");
+                    worksheet.Cells["F" + rowIndex.ToString() + ":G" + rowIndex.ToString()].Value = canal.ExitFlue;
+                    worksheet.Cells["H" + rowIndex.ToString()].Value = canal.DuctDiameter;
+                    worksheet.Cells["I" + rowIndex.ToString()].Value = canal.Meter.ToString("N");
+                    worksheet.Cells["J" + rowIndex.ToString()].Value = canal.Meter.ToString("N");
+                    worksheet.Cells["K" + rowIndex.ToString()].Value = canal.Date.ToString("dd.MM.yyy");
 
                     i++;
                 }
 
                 // Removing unnecessary border lines
-                cell = worksheet.Cells[ "C" + 6.ToString() + ":C110"];
+                cell = worksheet.Cells["C6:C110"];
                 // The inner borders between B, C and D are removed so each street cell reads as
                 // one wide box. This matches the B:D merge in the data rows. The same is done for
                 // F and G further down.
@@ -434,13 +434,13 @@ namespace RenriNix.Desktop.Services
 
                 // A missing CompanyInfo is replaced by an empty one, so the company row is written
                 // without failing. Whatever Name the new instance has is what appears.
-                CompanyInfo CompanyInfo = Project.CompanyInfo ?? new CompanyInfo();
+                CompanyInfo companyInfo = Project.CompanyInfo ?? new CompanyInfo();
 
 
                 worksheet.Row(2).Height = 54;
                 ExcelRange cell = worksheet.Cells["A2:N2"];
                 cell.Merge = true;
-                cell.Value = CompanyInfo.Name;
+                cell.Value = companyInfo.Name;
                 cell.Style.Border.BorderAround(ExcelBorderStyle.Thin, Color.Black);
                 cell.Style.HorizontalAlignment = ExcelHorizontalAlignment.Center;
                 cell.Style.VerticalAlignment = ExcelVerticalAlignment.Center;
@@ -792,7 +792,7 @@ namespace RenriNix.Desktop.Services
                 int i = 0;
                 foreach (int item in SelectedCanals)
                 {
-                    Canal x = Project.Canal.FirstOrDefault(s => s.Id == item);
+                    Canal canal = Project.Canal.FirstOrDefault(s => s.Id == item);
                     // Data starts at row 7. For example, the first id is written to row 7 and
                     // numbered "1".
                     int rowIndex = i + 7;
@@ -801,22 +801,22 @@ namespace RenriNix.Desktop.Services
                     // The payment and DVD numbers are written as "1" on every row.
                     worksheet.Cells["B" + rowIndex.ToString()].Value = "1";
                     worksheet.Cells["C" + rowIndex.ToString()].Value = "1";
-                    worksheet.Cells["D" + rowIndex.ToString()].Value = x.Date.ToString("dd.MM.yyy");
+                    worksheet.Cells["D" + rowIndex.ToString()].Value = canal.Date.ToString("dd.MM.yyy");
                     // District and neighbourhood come from the project, not the section, so they
                     // are the same on every row.
                     worksheet.Cells["E" + rowIndex.ToString()].Value = Project.District.Name;
                     worksheet.Cells["F" + rowIndex.ToString()].Value = Project.Neighborhood;
-                    worksheet.Cells["G" + rowIndex.ToString()].Value = x.Street;
-                    worksheet.Cells["H" + rowIndex.ToString()].Value = x.EntryFlue;
-                    worksheet.Cells["I" + rowIndex.ToString()].Value = x.ExitFlue;
-                    worksheet.Cells["J" + rowIndex.ToString()].Value = x.DuctDiameter;
+                    worksheet.Cells["G" + rowIndex.ToString()].Value = canal.Street;
+                    worksheet.Cells["H" + rowIndex.ToString()].Value = canal.EntryFlue;
+                    worksheet.Cells["I" + rowIndex.ToString()].Value = canal.ExitFlue;
+                    worksheet.Cells["J" + rowIndex.ToString()].Value = canal.DuctDiameter;
                     // Only the code "AY" maps to "Y". Any other value, including null or an empty
                     // string, is written as "T".
-                    worksheet.Cells["K" + rowIndex.ToString()].Value = (x.FlowDirection == "AY") ? "Y": "T";
+                    worksheet.Cells["K" + rowIndex.ToString()].Value = (canal.FlowDirection == "AY") ? "Y": "T";
                     // The cleaning length and the camera length both show the same section length,
                     // formatted with the current culture's "N" format.
-                    worksheet.Cells["L" + rowIndex.ToString()].Value = x.Meter.ToString("N");
-                    worksheet.Cells["M" + rowIndex.ToString()].Value = x.Meter.ToString("N");
+                    worksheet.Cells["L" + rowIndex.ToString()].Value = canal.Meter.ToString("N");
+                    worksheet.Cells["M" + rowIndex.ToString()].Value = canal.Meter.ToString("N");
 
                     i++;
                 }
