@@ -444,11 +444,11 @@ namespace RenriNix.Desktop.Services.Pdf
             // sits in the middle. For example, altitude 0.4 and diameter 0.2 give 1.2.
             yAxisLength = Math.Round((Math.Abs(altitude) + ductDiameter) * 2, 2);
             // This is the tick step in hundredths. For example, 1.2 / 20 = 0.06, which becomes 6.
-            var tmp = (Math.Round(yAxisLength / 20, 2) * 100);
+            var stepHundredths = (Math.Round(yAxisLength / 20, 2) * 100);
             // Rounds the step up to the next multiple of 0.05 and rebuilds the span from 20 steps.
             // For example, 6 becomes 10, so the step is 0.10 and the span is 2.0. An exact
             // multiple such as 5 still jumps to 10.
-            yAxisLength = (((tmp + (5 - (tmp % 5))) / 100) * 20);
+            yAxisLength = (((stepHundredths + (5 - (stepHundredths % 5))) / 100) * 20);
             // Points per metre vertically. For example, 400 / 2.0 = 200.
             yAxisRate = chartActualHeight / yAxisLength;
 
@@ -494,9 +494,9 @@ namespace RenriNix.Desktop.Services.Pdf
 
 
             /*Infos*/
-            var s_tmp = new PdfPTable(6);
+            var infoTable = new PdfPTable(6);
             // Six equal columns of 107 pt give a table 642 pt wide.
-            s_tmp.SetTotalWidth(new[] { 107f, 107f, 107f, 107f, 107f, 107f });
+            infoTable.SetTotalWidth(new[] { 107f, 107f, 107f, 107f, 107f, 107f });
 
             //1st Row
             text = string.Format($"Proje : {Canal.Project.Name}");
@@ -506,55 +506,55 @@ namespace RenriNix.Desktop.Services.Pdf
             cell_tmp.Colspan = 6;
             cell_tmp.HorizontalAlignment = Element.ALIGN_CENTER;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("Şehir", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {Canal.Project.City.Name}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("Cadde/Sokak", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {Canal.Street}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("Tarih", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {Canal.Date.ToString("dd.MM.yyy")}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("Mahalle", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {Canal.Project.Neighborhood}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             // A missing operator yields an empty OperatorInfo, so the name cell is filled from its
             // Name and Surname.
@@ -564,61 +564,61 @@ namespace RenriNix.Desktop.Services.Pdf
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {operatorInfo.Name} {operatorInfo.Surname}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("Çap/Kesit", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {Canal.DuctDiameter}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("Gidilen Mesafe(m)", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {Canal.Meter.ToString("N")} m", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("Eğim(%)", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {canalSlope:N}", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase("İrtifa Farkı(m)", BoldFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_RIGHT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             cell_tmp = new PdfPCell(new Phrase($": {canalAltitude:N} m", NormalFont));
             cell_tmp.Border = Rectangle.NO_BORDER;
             cell_tmp.HorizontalAlignment = Element.ALIGN_LEFT;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
 
             //Last Row
@@ -628,12 +628,12 @@ namespace RenriNix.Desktop.Services.Pdf
             cell_tmp.Colspan = 6;
             cell_tmp.HorizontalAlignment = Element.ALIGN_CENTER;
             cell_tmp.VerticalAlignment = Element.ALIGN_MIDDLE;
-            s_tmp.AddCell(cell_tmp);
+            infoTable.AddCell(cell_tmp);
 
             // The table is written at an absolute position, horizontally centred, with its top 30
             // pt below the page top.
-            s_tmp.WriteSelectedRows(0, -1,
-                (PdfDocument.PageSize.Width / 2) - s_tmp.TotalWidth / 2,
+            infoTable.WriteSelectedRows(0, -1,
+                (PdfDocument.PageSize.Width / 2) - infoTable.TotalWidth / 2,
                 PdfDocument.PageSize.Height - 30f,
                 Canvas);
 
