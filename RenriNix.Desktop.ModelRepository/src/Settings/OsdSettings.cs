@@ -49,7 +49,7 @@ namespace RenriNix.Desktop.ModelRepository.Settings
         {
             if (value is string)
             {
-                OsdItem list = null;
+                OsdItem item = null;
                 string s = value as string;
                 if (!string.IsNullOrEmpty(s))
                 {
@@ -58,12 +58,12 @@ namespace RenriNix.Desktop.ModelRepository.Settings
                         using (StringReader stringReader = new StringReader(s))
                         {
                             XmlSerializer serializer = new XmlSerializer(typeof(OsdItem));
-                            list = (OsdItem)serializer.Deserialize(stringReader);
+                            item = (OsdItem)serializer.Deserialize(stringReader);
                         }
                     }
                     catch { }
                 }
-                return list;
+                return item;
             }
             return base.ConvertFrom(context, culture, value);
         }
