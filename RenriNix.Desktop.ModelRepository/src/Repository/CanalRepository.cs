@@ -175,7 +175,7 @@ WHERE Id = @Id";
         /// </summary>
         public Canal CopyCanal(Canal canal,string videoFilePath)
         {
-            var canaltoCopy = new Canal { 
+            var canalCopy = new Canal { 
                 CanalId = Guid.NewGuid(),
                 ProjectId = canal.ProjectId,
                 Project = canal.Project, 
@@ -199,8 +199,8 @@ WHERE Id = @Id";
             };
             // Add replaces the CanalId and CreateDate set above and fills in the new Id on the
             // same instance that is returned.
-            Add(canaltoCopy);
-            return canaltoCopy;
+            Add(canalCopy);
+            return canalCopy;
         }
 
         public List<CanalDetail> GetCanalDetailsByCanalId(int canalId)
