@@ -47,8 +47,7 @@ namespace RenriNix.Desktop.ModelRepository.Repository
                 string statement = "SELECT * FROM dbo.Canal s WHERE s.Id = @Id";
                 // QuerySingle throws when no row or more than one row matches, so an unknown id
                 // surfaces as an exception.
-                var data = connection.QuerySingle<Canal>(statement, new { Id = id});
-                return data;
+                return connection.QuerySingle<Canal>(statement, new { Id = id});
             }
         }
 
@@ -108,7 +107,7 @@ VideoFilePath = @VideoFilePath,
 VideoDuration = @VideoDuration
 WHERE Id = @Id";
 
-                int rows = connection.Execute(
+                connection.Execute(
                     statement,
                     new
                     {
@@ -273,7 +272,7 @@ SET CanalDetailId = @CanalDetailId,
 	Position = @Position
 WHERE Id = @Id";
 
-                int rows = connection.Execute(
+                connection.Execute(
                     statement,
                     new
                     {
