@@ -165,7 +165,7 @@ VALUES
                     project.Date,
                     project.ImgPath,
                     project.CreateDate
-                }); ;
+                });
 
                 // The id comes from OUTPUT Inserted.Id, so the caller's object carries the
                 // database identity after this returns.
@@ -373,7 +373,7 @@ VALUES
         {
             using (var connection = new SqlConnection(_connectionString))
             {
-                var query = "DELETE FROM dbo.Project WHERE Id = @Id"; ;
+                var query = "DELETE FROM dbo.Project WHERE Id = @Id";
                 connection.Execute(query, new { Id = project.Id });
             }
         }
