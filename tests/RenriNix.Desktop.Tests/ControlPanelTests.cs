@@ -49,7 +49,9 @@ namespace RenriNix.Desktop.Tests
                 });
 
                 panel.ResetPosition();
-                Assert.Equal(("0", "0", 0d), (plc.Request("DR4096", 1000), plc.Request("M1941", 1000), panel.Position));
+                Assert.Equal(("0", "0"), (plc.Request("DR4096", 1000), plc.Request("M1941", 1000)));
+                // A reading taken while the reset was still writing the register gives the old position once.
+                ProgramFixture.WaitUntil(() => panel.Position == 0);
                 Assert.Equal(0, program.Get<ISettingService>().LoadSetting<CommonSettings>().PositionZero);
 
                 program.Events.GetEvent<PositionManuelSetEvent>().Publish(4);
