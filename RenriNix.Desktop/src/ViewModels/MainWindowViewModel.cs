@@ -307,9 +307,6 @@ namespace RenriNix.Desktop.ViewModels
             CustomerInfoCommand = new DelegateCommand(OnCustomerInfo);
             CompanyInfoCommand = new DelegateCommand(OnCompanyInfo);
             SettingsCommand = new DelegateCommand(OnSettings);
-            // This assignment is overwritten below by OnCanalCrack. The crack command therefore
-            // opens the crack tool, not the deflection tool.
-            CanalCrackCommand = new DelegateCommand(OnCanalDeflection);
             CanalDeflectionCommand = new DelegateCommand(OnCanalDeflection);
             PdfReportCommand = new DelegateCommand(OnPdfReport);
             SlopeChartCommand = new DelegateCommand(OnSlopeChart);
@@ -414,8 +411,6 @@ namespace RenriNix.Desktop.ViewModels
             NotificationRequest = new InteractionRequest<INotification>();
             OperatorInfoRequest = new InteractionRequest<INotification>();
             CustomerInfoRequest = new InteractionRequest<INotification>();
-            CompanyInfoRequest = new InteractionRequest<INotification>();
-            // Assigned twice. Only the second instance is exposed.
             CompanyInfoRequest = new InteractionRequest<INotification>();
             SettingsRequest = new InteractionRequest<INotification>();
             ProjectInfoRequest = new InteractionRequest<INotification>();
